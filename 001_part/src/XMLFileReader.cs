@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class XMLFileReader : MonoBehaviour
+{
+	public XMLNode GetXMLFromFile(string _fileName)
+	{
+		string text = LoadFile(_fileName);
+
+		XMLNode node = XMLParser.Parse(text);
+
+		return node;
+	}
+
+    public XMLNode GetXMLFromTextAsset(TextAsset _asset)
+    {
+        // Throws if the asset is null, unlike the file path, which only warns.
+        string text = _asset.text;
+        XMLNode node = XMLParser.Parse(text);
+        return node;
+    }
+
+	string LoadFile(string _fileName)
+	{								
+		// Path is relative to a Resources folder and given without the file extension.
+		TextAsset txt =  (TextAsset)Resources.Load(_fileName);		
+		if (txt == null) {
+			print("warning, asset not found: " + _fileName);			
+			// Callers receive null on a missing asset; the parser is then handed null text.
+			return null;
+		}
+		string data = txt.text;
+	    return data;
+	}
+}

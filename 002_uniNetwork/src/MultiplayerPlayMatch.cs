@@ -1,0 +1,157 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine.UI;
+using uniNetwork;
+using uniNetwork.NetworkPackets.RequestPackets;
+using uniNetwork.NetworkPackets;
+
+public class MultiplayerPlayMatch : IScreen 
+{	
+	MatchData playMatchData;
+    
+	public Text HeaderText;
+    public Text ElapsedTimeText;
+	public float MaxCompletionTime = 100f;
+	public Image WaitImage;
+	public Text WaitText;
+    public float WaitImageRotationMultiplier = 25;
+
+    public string ExitMessageLocaId;
+    public string RoundLocaId;
+
+    bool isClosing = false;
+
+    public void InitPlayMatch(MatchData mData)
+    {
+        playMatchData = mData;
+    }
+
+
+    /// <summary>
+    /// Builds a ranked match from MatchController's current id and tiles, spins the wait icon every
+    /// frame until it is playable, then starts the round and timer.
+    /// </summary>
+    IEnumerator WaitForPlayableMatch()
+    {
+        playMatchData = new MatchData(Singleton<MatchController>.Instance.MatchID, MatchType.Ranked);
+        playMatchData.SetCurrentRoundPuzzle(Singleton<MatchController>.Instance.xmlTiles);
+        
+        WaitText.gameObject.SetActive(true);
+        WaitImage.gameObject.SetActive(true);
+
+        while ( ! playMatchData.IsPlayable)
+		{
+            WaitImage.rectTransform.Rotate(0,0, Time.deltaTime * WaitImageRotationMultiplier);
+            yield return new WaitForEndOfFrame();
+		}
+
+		
+        WaitText.gameObject.SetActive(false);
+        WaitImage.gameObject.SetActive(false);
+
+		playMatchData.PlayRound();
+		playMatchData.CurrentRound.RoundPuzzle.StartLevelTimer();
+        // OnPuzzleCompleted removes this handler, so it reports at most once per round.
+        playMatchData.CurrentRound.RoundPuzzle.OnEndPuzzle += OnPuzzleCompleted;
+
+        Game.PlaySound(SoundType.timeStart);
+        MovementHandler.SetMovement(true);
+
+        yield return null;
+
+    }
+
+	public override void Show ()
+    {
+        base.Show();
+
+        isClosing = false;
+		ElapsedTimeText.text = string.Format("{0} s", MaxCompletionTime);
+		HeaderText.text = string.Empty;
+
+        StartCoroutine(WaitForPlayableMatch());
+    }
+
+    void OnPuzzleCompleted( Puzzle pCompleted )
+    {
+        playMatchData.CurrentRound.RoundPuzzle.OnEndPuzzle -= OnPuzzleCompleted;
+        // Only a solved puzzle is sent here. A timeout is sent from Update instead.
+        if (pCompleted.Completed)
+            Singleton<MatchComplete>.Instance.Send();   
+    }
+
+    public override void Close()
+    {
+        StopAllCoroutines();
+
+        playMatchData.CurrentRound.HideRound();
+
+        MessageWindowHandler.CloseMessage();
+
+        base.Close();
+    }
+
+	public override void Return ()
+    {
+        MovementHandler.SetMovement(false);
+		MessageWindowHandler.SetMessage( LocaManager.GetString(ExitMessageLocaId), MessageWindowHandler.MessageType.Message,
+		                                 MessageWindowHandler.InteractionType.TrueFalseButton, OnReturn);
+    }
+
+	public void OnReturn(bool retVal)
+	{
+		MovementHandler.SetMovement(true);
+		if(!retVal)
+			return;
+
+		// Sent with force before leaving, so confirming the exit still reports the match.
+		Singleton<MatchComplete>.Instance.Send(force:true);
+		base.Return();
+	}
+    
+    /// <summary>
+    /// Pausing the app counts as a confirmed exit.
+    /// </summary>
+    void OnApplicationPause(bool val)
+    {
+        if(val)
+            OnReturn(true);
+    }
+
+    void OnApplicationQuit()
+    {
+        Debug.Log("sending max value before closing" + NetworkTools.IsOnline);
+    }
+
+    void Update()
+    {
+        // Nothing is updated until the match is playable and has a round puzzle.
+        if (playMatchData == null || ! playMatchData.IsPlayable || playMatchData.CurrentRound == null || playMatchData.CurrentRound.RoundPuzzle == null)
+            return;
+            
+        if (! playMatchData.CurrentRound.RoundPuzzle.Completed && playMatchData.CurrentRound.RoundPuzzle.CurrentTime < MaxCompletionTime)
+        {
+            // Shows the remaining time. For example, with a max of 100 and 37.25 elapsed it shows
+            // "62.8 s".
+            ElapsedTimeText.text = string.Format("{0} s", (MaxCompletionTime - playMatchData.CurrentRound.RoundPuzzle.CurrentTime).ToString("0.0"));
+        }
+
+        // isClosing makes the timeout send and leave only once. Show resets it.
+        if (!isClosing && playMatchData.CurrentRound.RoundPuzzle.CurrentTime >= MaxCompletionTime)
+        {
+            isClosing = true;
+            Singleton<MatchComplete>.Instance.Send();
+            MovementHandler.SetMovement(false);
+            base.Return();
+        }
+    }
+
+    //For Debug Tests, should be deactivated just for the Debug Button
+    public void DebugFinishRound()
+    {
+        playMatchData.CurrentRound.RoundPuzzle.OnEndPuzzle -= OnPuzzleCompleted;
+        base.Return();
+    }
+}

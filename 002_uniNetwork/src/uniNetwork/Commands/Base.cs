@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.IO;
+using DarkstarSharp;
+
+namespace uniNetwork.Commands
+{
+    /// <summary>
+    /// Base class for a wire command. Subclasses define the payload layout through Read and Write.
+    /// </summary>
+    public abstract class Base
+    {
+        CommandType cmdType;
+        bool scheduled; // scheduled to send
+
+        public Base(CommandType cmdType)
+        {
+            this.cmdType = cmdType;
+        }
+
+        public void Parse(BinaryReader binaryReader)
+        {
+            Read(binaryReader);
+        }
+
+        /// <summary>
+        /// Serialises only the payload into an array of exactly the written length. GetBuffer holds
+        /// spare capacity, which is why the copy is needed.
+        /// </summary>
+        public byte[] Write()
+        {
+
+            MemoryStream memoryStream;
+            BinaryWriter binaryWriter;
+            memoryStream = new MemoryStream(16 * 1024);
+            binaryWriter = new BinaryWriter(memoryStream);
+            Write(binaryWriter);
+
+            byte[] message = memoryStream.GetBuffer();
+            byte[] finalMessage = new byte[memoryStream.Length];
+            System.Array.Copy(message, finalMessage, memoryStream.Length);
+
+            return finalMessage;
+        }
+
+        protected abstract void Read(BinaryReader binaryReader);
+        protected abstract void Write(BinaryWriter binaryWriter);
+
+        public virtual void Process() { }
+    }
+}

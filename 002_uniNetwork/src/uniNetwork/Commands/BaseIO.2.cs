@@ -1,0 +1,33 @@
+using System.IO;
+
+namespace uniNetwork.Commands
+{
+    /// <summary>
+    /// Adds a BinaryWriter payload after the command type byte written by Base.
+    /// </summary>
+    public abstract class BaseIO : Base
+    {
+        private static BinaryWriter _binaryWriter;
+
+        protected BaseIO(CommandType commandType)
+            : base(commandType)
+        {
+        }
+
+        protected override void WriteMemoryStream(MemoryStream memoryStream)
+        {
+            base.WriteMemoryStream(memoryStream);
+
+            // The writer is created once and stays bound to the first stream. This only holds
+            // because Base reuses a single MemoryStream.
+            if (_binaryWriter == null)
+            {
+                _binaryWriter = new BinaryWriter(memoryStream);
+            }
+
+            Write(_binaryWriter);
+        }
+
+        protected abstract void Write(BinaryWriter binaryWriter);
+    }
+}
