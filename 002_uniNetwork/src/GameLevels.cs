@@ -144,12 +144,12 @@ public class GameLevels : MonoBehaviour {
     }
 
     /// <summary>
-    /// Keeps only the card ids listed in CDATA.txt and sorts them into four pools of 3 to 6 tiles.
+    /// Keeps only the card ids listed in CData.txt and sorts them into four pools of 3 to 6 tiles.
     /// Both lists are replaced, which resets the history of used puzzles.
     /// </summary>
     void BuildPuzzleLists()
     {
-        var tConfig = PuzzleListEditor.LoadConfigFromFile(Application.dataPath + "/CDATA.txt");
+        var tConfig = PuzzleListEditor.LoadConfigFromFile(Application.dataPath + "/CData.txt");
         var tyList = CardDatabase.LoadRawData(Application.dataPath + "/GCARDS");
 
         var validList = new List<CardDatabase.TileList>();

@@ -26,7 +26,7 @@ public class IScreen : IClickReciever {
         MovementState.Reset();
 		
 		// Movement state is reset even when there is nowhere to return to.
-		if (ReturnId == ScreenID.none)
+		if (ReturnId == ScreenID.undef)
 			return; 
 
 		Game.PlaySound(SoundType.button);

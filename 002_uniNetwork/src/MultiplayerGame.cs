@@ -555,7 +555,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
                 friend.Init("friend " + id.ToString(), state);
             }
 
-            if (state == MultiplayerGameStatus.FriendState.None)
+            if (state == MultiplayerGameStatus.FriendState.Invalid)
             {
                 Debug.LogError("not found!");
             }

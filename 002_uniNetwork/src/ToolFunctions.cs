@@ -331,4 +331,30 @@ public  class ToolFunctions
         }
         return true;
     }
+
+    /// <summary>
+    /// Searches the descendants of parent depth-first (inactive ones too) for one named childName
+    /// that has a T; returns null when there is none.
+    /// </summary>
+    public static T FindComponent<T>(Transform parent, string childName) where T : Component
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            Transform child = parent.GetChild(i);
+            if (child.name == childName)
+            {
+                T component = child.GetComponent<T>();
+                if (component != null)
+                {
+                    return component;
+                }
+            }
+            T found = FindComponent<T>(child, childName);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
 };

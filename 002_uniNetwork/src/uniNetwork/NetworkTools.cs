@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using uniNetwork.Commands;
 using UnityEngine;
 
-using OperationResult = uniNetwork.Client.OperationResult;
 
 namespace uniNetwork
 {

@@ -9,7 +9,7 @@ namespace uniNetwork.Commands
     /// Root of every binary command. The first byte of each outgoing message is the command type,
     /// and subclasses add their payload after it.
     /// </summary>
-    public abstract class Base
+    public abstract partial class Base
     {
         /// <summary>
         /// One buffer shared by all commands, reset before each commit. Commit is not reentrant and

@@ -7,20 +7,10 @@ namespace uniNetwork.Commands
     /// <summary>
     /// Base class for a wire command. Subclasses define the payload layout through Read and Write.
     /// </summary>
-    public abstract class Base
+    public abstract partial class Base
     {
         CommandType cmdType;
         bool scheduled; // scheduled to send
-
-        public Base(CommandType cmdType)
-        {
-            this.cmdType = cmdType;
-        }
-
-        public void Parse(BinaryReader binaryReader)
-        {
-            Read(binaryReader);
-        }
 
         /// <summary>
         /// Serialises only the payload into an array of exactly the written length. GetBuffer holds
@@ -42,9 +32,6 @@ namespace uniNetwork.Commands
             return finalMessage;
         }
 
-        protected abstract void Read(BinaryReader binaryReader);
         protected abstract void Write(BinaryWriter binaryWriter);
-
-        public virtual void Process() { }
     }
 }

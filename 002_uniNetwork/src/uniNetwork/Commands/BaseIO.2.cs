@@ -5,14 +5,9 @@ namespace uniNetwork.Commands
     /// <summary>
     /// Adds a BinaryWriter payload after the command type byte written by Base.
     /// </summary>
-    public abstract class BaseIO : Base
+    public abstract partial class BaseIO : Base
     {
         private static BinaryWriter _binaryWriter;
-
-        protected BaseIO(CommandType commandType)
-            : base(commandType)
-        {
-        }
 
         protected override void WriteMemoryStream(MemoryStream memoryStream)
         {
@@ -27,7 +22,5 @@ namespace uniNetwork.Commands
 
             Write(_binaryWriter);
         }
-
-        protected abstract void Write(BinaryWriter binaryWriter);
     }
 }

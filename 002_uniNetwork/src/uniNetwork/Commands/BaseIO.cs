@@ -7,7 +7,7 @@ namespace uniNetwork.Commands
     /// <summary>
     /// Adds length-prefixed helpers. A length of -1 marks a null string.
     /// </summary>
-    public class BaseIO : Base
+    public partial class BaseIO : Base
     {
         public BaseIO(CommandType cmdType)
             : base(cmdType)

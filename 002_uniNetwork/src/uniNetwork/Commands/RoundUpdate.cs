@@ -1,6 +1,6 @@
 using System.IO;
 using DarkstarSharp;
-using PuzzleListEditor;
+using static PuzzleListEditor;
 
 
 namespace uniNetwork.Commands

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the classes that live once. Instance makes the one object of T on first use, on its own
+/// GameObject named after T that survives scene loads; scenes do not place these objects.
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	static T instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				GameObject obj = new GameObject(typeof(T).Name);
+				instance = obj.AddComponent<T>();
+				DontDestroyOnLoad(obj);
+			}
+			return instance;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace uniNetwork.NetworkPackets.RequestPackets
+{
+    /// <summary>
+    /// The login packet with the chosen profile image, which the server shows in match lists.
+    /// </summary>
+    [System.Serializable]
+    public class GameJoinReqPacket : PacketKeyAuthReq
+    {
+        public int imageID;
+    }
+
+    /// <summary>
+    /// Makes this device's account. PacketDispatcher takes the reply on like a login; a name that
+    /// is taken comes back with userID 0 and is told on the menu.
+    /// </summary>
+    public class GameJoin : Singleton<GameJoin>
+    {
+        public void GameJoinReq(MultiplayerMenu menu, string name, int profileImageId)
+        {
+            GameJoinReqPacket req = new GameJoinReqPacket();
+            req.name = name;
+            req.uuid = GameLogin.DeviceId;
+            req.imageID = profileImageId;
+            HttpRequest.Instance.Send(PacketPath.GameJoin, "GET", delegate(string responseData) { OnJoinResult(menu, responseData); }, JsonUtility.ToJson(req));
+        }
+
+        void OnJoinResult(MultiplayerMenu menu, string responseData)
+        {
+            PacketKeyAuthRes res = JsonUtility.FromJson<PacketKeyAuthRes>(responseData);
+            if (res.userID == 0)
+                MessageWindowHandler.SetMessage(LocaManager.GetString(menu.NetMsgCreateNameTaken), MessageWindowHandler.MessageType.Message);
+        }
+    }
+}

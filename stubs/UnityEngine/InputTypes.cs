@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine's input and network state types (UnityEngine), for running the game's scripts without Unity.
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+}
