@@ -91,8 +91,8 @@ public static class GameScene
 		Label(start.transform, "Title", "StartScreen.Title");
 		Btn(start.transform, "TapToStart", "StartScreen.TapToStart", start, "OnClick", "start");
 
-		MainMenu menu = MainMenu();
-		Tutorial(menu);
+		MainMenu();
+		Tutorial();
 		Simple<Credits>("Credits", ScreenID.credits, "Credits.Text");
 		Simple<OptionsMenu>("Options", ScreenID.options, "Options.Text");
 		Simple<IScreen>("FreeGameMenu", ScreenID.FreeGameMenu, "FreeGameMenu.Text");
@@ -103,8 +103,8 @@ public static class GameScene
 		achievementsMenu.AchievementItemContainer = UI("List", achievementsMenu.transform).transform;
 		GameObject item = UI("AchievementItem", null);
 		AchievementItemManager itemManager = item.AddComponent<AchievementItemManager>();
+		achievementsMenu.AchPrefab = Fill(itemManager, "CompletedMark");
 		itemManager.CompletedMark = Label(item.transform, "Completed", "AchievementsMenu.Completed").gameObject;
-		achievementsMenu.AchPrefab = Fill(itemManager);
 		EngineHost.MakePrefab(item);
 
 		LevelManager levelList = LevelList();
@@ -163,7 +163,7 @@ public static class GameScene
 		return toggle;
 	}
 
-	static void Tutorial(MainMenu menu)
+	static void Tutorial()
 	{
 		Tutorial tutorial = Screen<Tutorial>("Tutorial", ScreenID.Tutorial, ScreenID.mainmenu, false);
 		tutorial.TutorialChapters = new GameObject[3];
@@ -249,8 +249,6 @@ public static class GameScene
 		SoloResultScreenManager result = Screen<SoloResultScreenManager>("SoloResult", ScreenID.SoloResultScreen, ScreenID.SoloGameLevels, true);
 		result.SoloPlayLevelManager = levelList;
 		result.TimePlayManager = timeAttack;
-		result.LevelInfoLocaId = "SoloResult.LevelInfo";
-		result.TimeInfoLocaId = "SoloResult.TimeInfo";
 
 		result.WinGameScreen = UI("Won", result.transform);
 		Label(result.WinGameScreen.transform, "Title", "SoloResult.Won");
@@ -270,7 +268,7 @@ public static class GameScene
 		result.LostScreenLevelInfo = UI<Text>("LevelInfo", result.LostGameScreen.transform);
 		Btn(result.LostGameScreen.transform, "Retry", "SoloResult.Retry", result, "OnRetryClicked");
 		Btn(result.LostGameScreen.transform, "Levels", "SoloResult.Levels", result, "OnReturnClicked");
-		return result;
+		return Fill(result);
 	}
 
 	static TimeAttackManager TimeAttack(GameLevels levels, CameraTarget tableView)
@@ -386,8 +384,6 @@ public static class GameScene
 		Fill(rankItem.AddComponent<MultiplayerRankItem>());
 		EngineHost.MakePrefab(rankItem);
 		ladder.prefabMultiplayerRankItem = rankItem;
-		ladder.MultiplayHeaderLocaId = "MultiplayerLadder.Header";
-		ladder.MultiplaySubjectLocaId = "MultiplayerLadder.Subject";
 		Fill(ladder);
 
 		MultiplayerPlayMatch playMatch = Screen<MultiplayerPlayMatch>("MultiplayerPlay", ScreenID.multiplayerPlay, ScreenID.multiplayerMatch, true);
@@ -405,14 +401,6 @@ public static class GameScene
 			round.PlayerStatusGem.gameObject.AddComponent<MpGemAnimation>();
 			round.PlayerNotification = UI<PulseButtonAnimation>("PlayerNotification", round.transform);
 			round.OpponentNotification = UI<PulseButtonAnimation>("OpponentNotification", round.transform);
-			round.TimeLocaId = "MatchManager.Time";
-			round.UnplayedLocaId = "MatchManager.Unplayed";
-			round.WonLocaId = "MatchManager.Won";
-			round.LostLocaId = "MatchManager.Lost";
-			round.DrawLocaId = "MatchManager.Draw";
-			round.WaitEnemyLocaId = "MatchManager.WaitEnemy";
-			round.WaitPlayerLocaId = "MatchManager.WaitPlayer";
-			round.ForfeitLocaId = "MatchManager.Forfeit";
 			Fill(round);
 		}
 
@@ -437,8 +425,6 @@ public static class GameScene
 		games.prefabFriend = FriendPrefab();
 		games.CreateGameFailedAlreadyPresent = "MultiplayerGame.CreateGameFailedAlreadyPresent";
 		games.DelMatchConfirmationMsg = "MultiplayerGame.DelMatchConfirmation";
-		games.MultiplayHeaderLocaId = "MultiplayerGame.Header";
-		games.MultiplayRankLocaId = "Multiplayer.Rank";
 		Fill(games);
 
 		MultiplayerDifficultyChooseScreen difficulty = Screen<MultiplayerDifficultyChooseScreen>("MultiplayerDifficulty", ScreenID.multiplayerDifficulty, ScreenID.multiplayerGame, true);
@@ -446,7 +432,6 @@ public static class GameScene
 		for (int level = 1; level <= 3; level++)
 			Btn(difficulty.transform, "Level" + level, "MultiplayerDifficulty.Level" + level, difficulty, "OnModeCLick", level);
 		Btn(difficulty.transform, "Ranks", "MultiplayerDifficulty.Ranks", difficulty, "GoRank");
-		difficulty.MultiplayRankLocaId = "Multiplayer.Rank";
 		Fill(difficulty);
 
 		MultiplayerAccountKey key = Screen<MultiplayerAccountKey>("MultiplayerAccountKey", ScreenID.multiplayerAccountKey, ScreenID.undef, false);
@@ -595,21 +580,18 @@ public static class GameScene
 		handler.MessageText = UI<Text>("Message", window.transform);
 		handler.MessageInput = UI<InputField>("Input", window.transform);
 		handler.MessageInputPlaceholder = UI<Text>("Placeholder", handler.MessageInput.transform);
-		string[,] buttons = { { "SingleButton", "OnOkClicked" }, { "YesButton", "OnOkClicked" }, { "NoButton", "OnCancelClicked" } };
-		Text[] labels = new Text[3];
-		for (int i = 0; i < 3; i++)
-		{
-			Button button = Btn(window.transform, buttons[i, 0], null, window, "SetActive", false);
-			Listen(button.onClick, handler, buttons[i, 1]);
-			labels[i] = Label(button.transform, "Label", null);
-		}
-		handler.SingleButton = labels[0].transform.parent.gameObject;
-		handler.YesButton = labels[1].transform.parent.gameObject;
-		handler.NoButton = labels[2].transform.parent.gameObject;
-		handler.SingleButtonText = labels[0];
-		handler.YesButtonText = labels[1];
-		handler.NoButtonText = labels[2];
+		handler.SingleButton = WindowButton(handler, "SingleButton", "OnOkClicked", out handler.SingleButtonText);
+		handler.YesButton = WindowButton(handler, "YesButton", "OnOkClicked", out handler.YesButtonText);
+		handler.NoButton = WindowButton(handler, "NoButton", "OnCancelClicked", out handler.NoButtonText);
 		Fill(handler);
+	}
+
+	static GameObject WindowButton(MessageWindowHandler handler, string name, string method, out Text label)
+	{
+		Button button = Btn(handler.transform, name, null, handler.gameObject, "SetActive", false);
+		Listen(button.onClick, handler, method);
+		label = Label(button.transform, "Label", null);
+		return button.gameObject;
 	}
 
 	static T Achievement<T>(T achievement, string name) where T : AchievementManager.Achievement
@@ -706,8 +688,7 @@ public static class GameScene
 		Type[] uiTypes = { typeof(Text), typeof(Image), typeof(Button), typeof(InputField), typeof(Toggle), typeof(ScrollRect), typeof(PulseButtonAnimation) };
 		foreach (FieldInfo field in SerializedFields(component.GetType()))
 		{
-			object value = field.GetValue(component);
-			if (Array.IndexOf(skip, field.Name) >= 0 || value != null && !"".Equals(value))
+			if (Array.IndexOf(skip, field.Name) >= 0 || field.GetValue(component) != null)
 				continue;
 			Type type = field.FieldType;
 			if (type == typeof(string) && field.Name.EndsWith("LocaId"))

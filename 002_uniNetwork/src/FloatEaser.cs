@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Eases a value from start to end over duration, beginning after delay, on the real-time clock;
-/// the owner polls GetCurrentValue each frame until Finished. An easer never started counts as
-/// finished.
+/// the owner polls GetCurrentValue each frame until Finished, which turns true once the end value
+/// has been given. An easer never started counts as finished.
 /// </summary>
 public class FloatEaser
 {
@@ -35,7 +35,7 @@ public class FloatEaser
 
 	public bool Finished
 	{
-		get { return stopped || Time.realtimeSinceStartup >= startTime + duration; }
+		get { return stopped; }
 	}
 
 	/// <summary>
@@ -47,7 +47,10 @@ public class FloatEaser
 		if (t <= 0f)
 			return startValue;
 		if (t >= duration)
+		{
+			stopped = true;
 			return endValue;
+		}
 		return easeMethod(t, startValue, endValue - startValue, duration);
 	}
 }

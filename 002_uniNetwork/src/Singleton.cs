@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the classes that live once. Instance makes the one object of T on first use, on its own
-/// GameObject named after T that survives scene loads; scenes do not place these objects.
+/// Base of the classes that live once. Instance finds the one object of T, or makes it on first use,
+/// on its own GameObject named after T that survives scene loads.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -12,6 +12,8 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		get
 		{
+			if (instance == null)
+				instance = FindObjectOfType<T>();
 			if (instance == null)
 			{
 				GameObject obj = new GameObject(typeof(T).Name);

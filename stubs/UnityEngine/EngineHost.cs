@@ -113,6 +113,7 @@ namespace UnityEngine
             pendingLevel = null;
             LastLoadedLevel = null;
             Time.Reset();
+            Random.Reset();
             Resources.cache.Clear();
             PlayerPrefs.Reload();
             lock (LogLines)
@@ -229,7 +230,7 @@ namespace UnityEngine
                     Send(mb, "OnApplicationPause", paused, true);
         }
 
-        public static void SetMouse(Vector3 screenPosition, bool pressed) { Input.Queue(screenPosition, pressed); }
+        public static void SetMouse(Vector3 screenPosition, bool pressed) { Input.QueueMouse(screenPosition, pressed); }
 
         public static void PressKey(KeyCode key) { Input.pendingKeys.Add(key); }
 
@@ -415,7 +416,7 @@ namespace UnityEngine
                 }
             }
             obj.destroyed = true;
-            Transform parent = go != null ? go.transform.parent : null;
+            Transform parent = (object)go != null ? go.transform.parent : null;
             if (parent != null)
             {
                 parent.children.Remove(go.transform);

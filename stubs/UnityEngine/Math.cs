@@ -309,6 +309,9 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random();
 
+        // The host's Reset starts each run on the same sequence, as it starts the same clock.
+        internal static void Reset() { generator = new System.Random(0); }
+
         // The maximum is excluded; an empty range gives min.
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
         // Both ends included.

@@ -55,5 +55,16 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+
+        // The first component of that type on an active object.
+        public static T FindObjectOfType<T>() where T : Component
+        {
+            foreach (GameObject go in EngineHost.AllGameObjects)
+            {
+                T found = go.activeInHierarchy ? go.GetComponent<T>() : null;
+                if (found != null) return found;
+            }
+            return null;
+        }
     }
 }

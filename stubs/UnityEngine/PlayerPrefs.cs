@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    // Kept in the plain text file EngineHost.PlayerPrefsPath, one key per line ("i", "f" or "s",
+    // Kept in the plain text file EngineHost.PlayerPrefsPath, one key per line ("i" or "s",
     // key and value, tab-separated, escaped); every change is written through. A key read as
     // another type than it was set with gives the default, as in Unity.
     public static class PlayerPrefs
@@ -39,8 +39,6 @@ namespace UnityEngine
                 string key = Unescape(parts[1]), text = Unescape(parts[2]);
                 if (parts[0] == "i")
                     values[key] = int.Parse(text, CultureInfo.InvariantCulture);
-                else if (parts[0] == "f")
-                    values[key] = float.Parse(text, CultureInfo.InvariantCulture);
                 else
                     values[key] = text;
             }
@@ -51,10 +49,8 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : string.Format(CultureInfo.InvariantCulture, "{0}", pair.Value);
-                text.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
+                string value = string.Format(CultureInfo.InvariantCulture, "{0}", pair.Value);
+                text.Append(pair.Value is int ? "i" : "s").Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
             }
             File.WriteAllText(EngineHost.PlayerPrefsPath, text.ToString());
         }
@@ -93,11 +89,9 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }

@@ -59,7 +59,7 @@ namespace UnityEngine
         public static Touch[] touches { get { return (Touch[])m_Touches.Clone(); } }
         public static int touchCount { get { return m_Touches.Length; } }
 
-        internal static void Queue(Vector3 position, bool pressed) { mouseQueue.Enqueue((position, pressed)); }
+        internal static void QueueMouse(Vector3 position, bool pressed) { mouseQueue.Enqueue((position, pressed)); }
 
         internal static void NextFrame()
         {

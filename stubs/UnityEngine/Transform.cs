@@ -118,19 +118,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        // A child (active or not) by name, or a descendant by a path of names ("a/b").
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t == null)
-                    return null;
-            }
-            return t;
-        }
-
         // Walks the children by index, as Unity does.
         public IEnumerator GetEnumerator()
         {
