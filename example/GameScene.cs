@@ -57,6 +57,10 @@ public static class GameScene
 		AchievementManager achievements = new GameObject("AchievementManager").AddComponent<AchievementManager>();
 		achievements.AchievementNotificationUI = Popup();
 		MessageWindow();
+		TouchVisualAnimator touch = UI<TouchVisualAnimator>("TouchVisual", canvas);
+		touch.ToScale = UI<Image>("TouchMark", touch.transform).GetComponent<RectTransform>();
+		touch.mCam = cam;
+		touch.canvasRectT = canvas.GetComponent<RectTransform>();
 
 		GameLevels levels = new GameObject("GameLevels").AddComponent<GameLevels>();
 		SetField(levels, "UnusedPuzzlesRawData", new List<CardDatabase.RawPuzzleData>());
@@ -89,18 +93,29 @@ public static class GameScene
 		// The screens, in the order of Game.screens; all start hidden.
 		StartScreen start = Screen<StartScreen>("StartScreen", ScreenID.start, ScreenID.undef, false);
 		Label(start.transform, "Title", "StartScreen.Title");
-		Btn(start.transform, "TapToStart", "StartScreen.TapToStart", start, "OnClick", "start");
+		Button tap = Btn(start.transform, "TapToStart", "StartScreen.TapToStart", start, "OnClick", "start");
+		// The splash picture over the start screen (drawn through OnGUI) fades away on the tap.
+		ScreenOverlay splash = start.gameObject.AddComponent<ScreenOverlay>();
+		splash.texture = new Texture2D(1, 1);
+		splash.color = Color.white;
+		splash.fadeTime = 0.5f;
+		Listen(tap.onClick, splash, "FadeOut", true);
 
-		MainMenu();
+		MainMenu menu = MainMenu();
 		Tutorial();
 		Simple<Credits>("Credits", ScreenID.credits, "Credits.Text");
-		Simple<OptionsMenu>("Options", ScreenID.options, "Options.Text");
+		OptionGroups(Simple<OptionsMenu>("Options", ScreenID.options, "Options.Text"), menu);
 		Simple<IScreen>("FreeGameMenu", ScreenID.FreeGameMenu, "FreeGameMenu.Text");
 
 		AchievementsMenuManager achievementsMenu = Screen<AchievementsMenuManager>("AchievementsMenu", ScreenID.AchievementMenu, ScreenID.mainmenu, true);
 		achievementsMenu.AchievementMgr = achievements;
 		Label(achievementsMenu.transform, "Title", "AchievementsMenu.Title");
 		achievementsMenu.AchievementItemContainer = UI("List", achievementsMenu.transform).transform;
+		// The list slides in from the left to the middle of the canvas.
+		UIMoveTarget slide = achievementsMenu.AchievementItemContainer.gameObject.AddComponent<UIMoveTarget>();
+		slide.HoldingCanvas = slide.Target = canvas.GetComponent<RectTransform>();
+		slide.startPosition = new Vector3(-UnityEngine.Screen.width, 0f, 0f);
+		slide.AnimationTime = 0.3f;
 		GameObject item = UI("AchievementItem", null);
 		AchievementItemManager itemManager = item.AddComponent<AchievementItemManager>();
 		achievementsMenu.AchPrefab = Fill(itemManager, "CompletedMark");
@@ -134,7 +149,7 @@ public static class GameScene
 			{ "Multiplayer", "Multiplayer" }, { "Achievements", "Achievements" }, { "Tutorial", "tutorial" },
 			{ "Options", "options" }, { "Credits", "credits" }, { "Quit", "Quit" } };
 		for (int i = 0; i < entries.GetLength(0); i++)
-			Btn(menu.transform, entries[i, 0], "MainMenu." + entries[i, 0], menu, "OnClick", entries[i, 1]);
+			Pressable(Btn(menu.transform, entries[i, 0], "MainMenu." + entries[i, 0], menu, "OnClick", entries[i, 1]));
 
 		menu.MenuMusicToggle = RadioToggle(menu, "MusicToggle", "sound", "MainMenu.MusicOn", "MainMenu.MusicOff");
 		menu.SFXToggle = RadioToggle(menu, "SFXToggle", "sfx", "MainMenu.SfxOn", "MainMenu.SfxOff");
@@ -152,7 +167,7 @@ public static class GameScene
 
 	static RadioToggle RadioToggle(MainMenu menu, string name, string id, string onLocaId, string offLocaId)
 	{
-		Button button = Btn(menu.transform, name, null, null, null);
+		Button button = Pressable(Btn(menu.transform, name, null, null, null));
 		RadioToggle toggle = button.gameObject.AddComponent<RadioToggle>();
 		toggle.id = id;
 		toggle.clickReciever = menu;
@@ -163,6 +178,32 @@ public static class GameScene
 		return toggle;
 	}
 
+	/// <summary>
+	/// Music and sound effects as radio groups (off = 0, on = 1) that tell the main menu "sound0",
+	/// "sound1", "sfx0" or "sfx1".
+	/// </summary>
+	static void OptionGroups(OptionsMenu options, MainMenu menu)
+	{
+		string[,] groups = { { "Music", "sound" }, { "Sfx", "sfx" } };
+		string[] states = { "Off", "On" };
+		for (int g = 0; g < 2; g++)
+		{
+			RadionButtonGroup group = UI<RadionButtonGroup>(groups[g, 0], options.transform);
+			group.id = groups[g, 1];
+			group.clickReciever = menu;
+			for (int i = 0; i < 2; i++)
+			{
+				Button button = Btn(group.transform, groups[g, 0] + states[i], "MainMenu." + groups[g, 0] + states[i], null, null);
+				Listen(button.onClick, group, "OnClick", button.gameObject);
+				button.gameObject.AddComponent<Image>().sprite = Sprite("radio_off");
+				RadioButton radio = button.gameObject.AddComponent<RadioButton>();
+				radio.index = i;
+				radio.group = group;
+				radio.spriteSelected = Sprite("radio_on");
+			}
+		}
+	}
+
 	static void Tutorial()
 	{
 		Tutorial tutorial = Screen<Tutorial>("Tutorial", ScreenID.Tutorial, ScreenID.mainmenu, false);
@@ -170,6 +211,11 @@ public static class GameScene
 		for (int i = 0; i < tutorial.TutorialChapters.Length; i++)
 		{
 			tutorial.TutorialChapters[i] = UI("Chapter" + (i + 1), tutorial.transform);
+			// Each chapter slides in from the right when it shows.
+			UIMoveIn slide = tutorial.TutorialChapters[i].AddComponent<UIMoveIn>();
+			slide.HoldingCanvas = canvas.GetComponent<RectTransform>();
+			slide.Side = RectTransform.Edge.Right;
+			slide.AnimationTime = 0.3f;
 			Label(tutorial.TutorialChapters[i].transform, "Text", "Tutorial.Chapter" + (i + 1));
 		}
 		Btn(tutorial.transform, "Next", "Tutorial.Next", tutorial, "OnNextClick");
@@ -193,7 +239,7 @@ public static class GameScene
 		Label(levelList.transform, "Title", "SoloLevels.Title");
 		levelList.MainCanvas = canvas.GetComponent<RectTransform>();
 		levelList.LevelListScrollRect = UI<ScrollRect>("LevelList", levelList.transform);
-		levelList.LevelListContainer = UI("Content", levelList.LevelListScrollRect.transform).GetComponent<RectTransform>();
+		levelList.LevelListContainer = UI<LevelVerticalLayout>("Content", levelList.LevelListScrollRect.transform).GetComponent<RectTransform>();
 		levelList.gemSprites = new Sprite[] { Sprite("gem_red"), Sprite("gem_blue"), Sprite("gem_green") };
 		levelList.colors = new Color[] { Color.red, new Color(0.2f, 0.4f, 1f, 1f), Color.green };
 		levelList.disabledGem = Sprite("gem_disabled");
@@ -202,6 +248,11 @@ public static class GameScene
 		prefab.AddComponent<Image>();
 		prefab.AddComponent<Button>();
 		prefab.AddComponent<PulseButtonAnimation>();
+		// Rows 60 high: the twelve levels fit the screen until the list scrolls (UIVisible hides rows out of view).
+		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 60f);
+		UIVisible visible = prefab.AddComponent<UIVisible>();
+		visible.canvasRect = canvas.GetComponent<RectTransform>();
+		visible.panel = levelList.LevelListContainer;
 		GameLevelButton levelButton = prefab.AddComponent<GameLevelButton>();
 		levelButton.LevelNumberText = UI<Text>("Number", prefab.transform);
 		levelButton.GemImage = UI<Image>("Gem", prefab.transform);
@@ -227,6 +278,10 @@ public static class GameScene
 		levelList.BuildSoloPlayPuzzleList();
 		foreach (Transform child in levelList.LevelListContainer)
 			Listen(child.GetComponent<Button>().onClick, levelList, "LoadPuzzle", child.GetComponent<GameLevelButton>());
+		ListVisibilityManager visibility = levelList.LevelListScrollRect.gameObject.AddComponent<ListVisibilityManager>();
+		visibility.canvasRect = visible.canvasRect;
+		visibility.scrollPanel = levelList.LevelListContainer;
+		SetField(visibility, "childList", levelList.LevelListContainer.GetComponentsInChildren<UIVisible>(true));
 		return levelList;
 	}
 
@@ -278,8 +333,9 @@ public static class GameScene
 		timeAttack.overrideCardGridPrefab = CardGridPrefab("TimeAttackCardGrid");
 		timeAttack.LevelContainer = levels;
 		timeAttack.GameTime = 60f;
-		timeAttack.LevelLimits = new List<int> { 0, 5 };
-		timeAttack.BonusSeconds = new List<int> { 5, 10 };
+		// One limit and one bonus per puzzle size that the kept puzzles hold (3 to 5 tiles).
+		timeAttack.LevelLimits = new List<int> { 0, 5, 10 };
+		timeAttack.BonusSeconds = new List<int> { 5, 10, 15 };
 		timeAttack.StartSolveCount = 3;
 		timeAttack.PerfectionPointMultiplier = 2;
 		timeAttack.LevelCompletionPoints = 1;
@@ -359,7 +415,7 @@ public static class GameScene
 			InputRow(login.FieldPanel, "UserName", login, "OnUsernameFieldChange", 3, 16, "^[a-z0-9_]+$"),
 			InputRow(login.FieldPanel, "Key", login, "OnKeyFieldChange", 0, 32, "") };
 		login.ProfileImageMgr = ProfileImages(login.FieldPanel);
-		login.CreateAccountButton = Btn(login.transform, "CreateAccount", null, login, "SendForm");
+		login.CreateAccountButton = Btn(login.transform, "CreateAccount", null, login, "CallGameJoin");
 		login.CreateAccountText = Label(login.CreateAccountButton.transform, "Label", null);
 		login.btnNextLogin = Btn(login.transform, "NextLogin", "MultiplayerMenu.NextLogin", login, "SendForm").gameObject;
 		Btn(login.transform, "Recover", "MultiplayerMenu.Recover", login, "SwitchToAccountRecover");
@@ -381,12 +437,12 @@ public static class GameScene
 		ladder.UpButton = Btn(ladder.transform, "Up", "MultiplayerLadder.Up", ladder, "RankListUpdate", true);
 		ladder.DownButton = Btn(ladder.transform, "Down", "MultiplayerLadder.Down", ladder, "RankListUpdate", false);
 		GameObject rankItem = UI("RankItem", null);
-		Fill(rankItem.AddComponent<MultiplayerRankItem>());
+		Fill(rankItem.AddComponent<RankItem>());
 		EngineHost.MakePrefab(rankItem);
 		ladder.prefabMultiplayerRankItem = rankItem;
 		Fill(ladder);
 
-		MultiplayerPlayMatch playMatch = Screen<MultiplayerPlayMatch>("MultiplayerPlay", ScreenID.multiplayerPlay, ScreenID.multiplayerMatch, true);
+		MultiplayerPlayMatch playMatch = Screen<MultiplayerPlayMatch>("MultiplayerPlay", ScreenID.multiplayerPlay, ScreenID.multiplayerGame, true);
 		Play(playMatch, tableView);
 		Fill(playMatch);
 
@@ -396,9 +452,13 @@ public static class GameScene
 		match.MatchInfos = new MatchManager[3];
 		for (int i = 0; i < match.MatchInfos.Length; i++)
 		{
-			MatchManager round = UI<MatchManager>("Round" + (i + 1), match.transform);
+			MatchManager round = match.MatchInfos[i] = UI<MatchManager>("Round" + (i + 1), match.transform);
 			round.PlayerStatusGem = UI<Image>("PlayerStatusGem", round.transform);
-			round.PlayerStatusGem.gameObject.AddComponent<MpGemAnimation>();
+			MpGemAnimation gem = round.PlayerStatusGem.gameObject.AddComponent<MpGemAnimation>();
+			gem.startScale = 1f;
+			gem.endScale = 1.4f;
+			gem.AnimationUpTime = gem.AnimationDownTime = 0.3f;
+			gem.GemAnimationSpins = 1;
 			round.PlayerNotification = UI<PulseButtonAnimation>("PlayerNotification", round.transform);
 			round.OpponentNotification = UI<PulseButtonAnimation>("OpponentNotification", round.transform);
 			Fill(round);
@@ -418,7 +478,7 @@ public static class GameScene
 		games.FriendListButton = Btn(games.transform, "FriendListButton", "MultiplayerGame.Friends", games, "OpenFriendList");
 		games.FriendListButton.gameObject.AddComponent<PulseButtonAnimation>();
 		Btn(games.transform, "Refresh", "MultiplayerGame.Refresh", games, "RefreshGameList");
-		games.Points = new List<GameObject> { UI("Point1", games.transform), UI("Point2", games.transform), UI("Point3", games.transform) };
+		games.Points = new List<GameObject> { UI<Image>("Point1", games.transform).gameObject, UI<Image>("Point2", games.transform).gameObject, UI<Image>("Point3", games.transform).gameObject };
 		foreach (GameObject point in games.Points)
 			point.SetActive(false);
 		games.prefabGameStatus = GameStatusPrefab();
@@ -486,9 +546,15 @@ public static class GameScene
 		status.PulseAnimator = row.AddComponent<PulseButtonAnimation>();
 		status.ImageMgr = ProfileImages(row.transform);
 		status.IconBackground = UI<Image>("IconBackground", row.transform).gameObject;
-		status.LevelIndicator = new List<GameObject> { UI("Level1", row.transform), UI("Level2", row.transform), UI("Level3", row.transform) };
+		status.LevelIndicator = new List<GameObject> { UI<Image>("Level1", row.transform).gameObject, UI<Image>("Level2", row.transform).gameObject, UI<Image>("Level3", row.transform).gameObject };
 		status.RoundsStates = new Image[] { UI<Image>("Round1", row.transform), UI<Image>("Round2", row.transform), UI<Image>("Round3", row.transform) };
 		status.WaitForOpponent = "MultiplayerGameStatus.WaitForOpponent";
+		status.MatchLostResultIcon = UI<Image>("MatchLostResultIcon", row.transform).gameObject;
+		// The opponent's part, hidden while the row waits for one.
+		status.OpponentInfo = UI<Image>("OpponentInfo", row.transform).gameObject;
+		status.OpponentIcon = UI<Image>("OpponentIcon", status.OpponentInfo.transform);
+		status.OpponentNameText = UI<Text>("OpponentNameText", status.OpponentInfo.transform);
+		status.OpponentTimeText = UI<Text>("OpponentTimeText", status.OpponentInfo.transform);
 		Fill(status, "ListParent");
 		EngineHost.MakePrefab(row);
 		return status;
@@ -666,6 +732,17 @@ public static class GameScene
 			Label(button.transform, "Label", locaId);
 		if (target != null)
 			Listen(button.onClick, target, method, argument);
+		return button;
+	}
+
+	/// <summary>
+	/// A button that shrinks while it is pressed.
+	/// </summary>
+	static Button Pressable(Button button)
+	{
+		ScaleButtonAnimation scale = button.gameObject.AddComponent<ScaleButtonAnimation>();
+		scale.sNormal = Vector3.one;
+		scale.sPressed = new Vector3(0.9f, 0.9f, 0.9f);
 		return button;
 	}
 

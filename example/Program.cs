@@ -16,6 +16,12 @@ public static class Program
 		bool echo = args.Length > 1 || Console.IsInputRedirected;
 
 		Host host = new Host();
+		// The game server's stand-in on a free loopback port, unless GAME_SERVER_HOST names a server.
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_HOST") == null)
+			Environment.SetEnvironmentVariable("GAME_SERVER_HOST", GameServer.Start(0, UnityEngine.EngineHost.DataPath + "/XML_MP_CARDS.txt"));
+		// The socket server's stand-in likewise, unless DARKSTAR_PORT names a running one.
+		if (Environment.GetEnvironmentVariable("DARKSTAR_PORT") == null)
+			Environment.SetEnvironmentVariable("DARKSTAR_PORT", SocketServer.Start(0).ToString());
 		host.LoadScene(scene);
 		string line;
 		while (!host.Finished && (line = input.ReadLine()) != null)

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The scene's tile set: one tile for each slot of Tile.Tiles (ids 1 to 29). Each tile has eight
-/// layouts, the four turns unflipped and then the four turns flipped, as Puzzle expects; a layout's
+/// layouts, the four turns unflipped and then the four turns flipped, as Puzzle expects (a
+/// mirror-symmetric tile only its distinct turns, see Distinct); a layout's
 /// cells are the model's cells under that turn and flip, so the renderer box and the colliders
 /// (layer 8, one per cell) cover exactly the cells that TileMover reports.
 /// </summary>
@@ -48,6 +50,8 @@ public static class Tiles
 			tile.layouts = new TileLayout[8];
 			for (int k = 0; k < 8; k++)
 				tile.layouts[k] = Layout(cells, (k % 4) * 90f, k >= 4);
+			if (SameCells(tile.layouts[0], tile.layouts[4]))
+				Distinct(tile);
 
 			GameObject flip = new GameObject("FlipTransform");
 			flip.transform.SetParent(root.transform, false);
@@ -126,6 +130,40 @@ public static class Tiles
 		}
 		layout.points = (Pixel[])layout.pixel.Clone();
 		return layout;
+	}
+
+	/// <summary>
+	/// A tile that covers the same cells flipped as unflipped (a mirror-symmetric shape) lists only
+	/// its distinct turns, and its rotation map gives each turn (its yaw; the flip leaves the root's
+	/// roll at 0) the layout with its cells, as TileMover.GetLayout reads it.
+	/// </summary>
+	static void Distinct(Tile tile)
+	{
+		List<TileLayout> distinct = new List<TileLayout>();
+		for (int k = 0; k < 4; k++)
+		{
+			int id = distinct.FindIndex(delegate(TileLayout l) { return SameCells(l, tile.layouts[k]); });
+			if (id < 0)
+			{
+				id = distinct.Count;
+				distinct.Add(tile.layouts[k]);
+			}
+			RotationLayoutMapping map = new RotationLayoutMapping();
+			map.rotation = new Vector2(k * 90f, 0f);
+			map.layoutId = id;
+			tile.rotationLayoutMap.Add(map);
+		}
+		tile.layouts = distinct.ToArray();
+	}
+
+	static bool SameCells(TileLayout a, TileLayout b)
+	{
+		if (a.width != b.width || a.height != b.height)
+			return false;
+		foreach (Pixel p in a.pixel)
+			if (Array.FindIndex(b.pixel, delegate(Pixel q) { return q.x == p.x && q.y == p.y; }) < 0)
+				return false;
+		return true;
 	}
 
 	/// <summary>

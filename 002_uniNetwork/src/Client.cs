@@ -225,7 +225,6 @@ public class Client : MonoBehaviour, SimpleClientListener
     {
         SetState(State.Failed);
         loggedIn = false;
-        lostConnection = true;
 
         Debug.LogWarning("Client: login failed, " + reason);
     }

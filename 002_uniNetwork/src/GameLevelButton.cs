@@ -31,10 +31,15 @@ public class GameLevelButton : MonoBehaviour
 		UpdateInfo(stage, unlocked);
 	}
 
-	// LevelManager unlocks the next level by setting isUnlocked while the list is hidden.
+	bool pulsing;
+
+	// LevelManager unlocks the next level by setting isUnlocked while the list is hidden; the pulse,
+	// which stops while the list is hidden, starts again as it shows.
 	void OnEnable()
 	{
 		UpdateInfo(cStage, isUnlocked);
+		if (pulsing)
+			Pulse(true);
 	}
 
 	public void UpdateInfo(int stage, bool unlocked)
@@ -59,6 +64,7 @@ public class GameLevelButton : MonoBehaviour
 
 	public void Pulse(bool val)
 	{
+		pulsing = val;
 		GetComponent<PulseButtonAnimation>().Pulse(val);
 	}
 }

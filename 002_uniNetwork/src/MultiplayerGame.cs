@@ -133,6 +133,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
         // Registers this instance so incoming packets reach the IMultiplayer callbacks; until Show
         // runs, no callbacks arrive here.
         Singleton<PacketDispatcher>.Instance.MultiplayerGame = this;
+        NetworkTools.Multiplayer = this;
     }
 
     public void UIUpdate()
@@ -181,6 +182,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
     public void RequestFriendship(string nameRequest)
     {
         var info = new FriendInfo(nameRequest);
+        NetworkTools.Send(info);
     }
 
     /// <summary>
@@ -207,6 +209,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
     public void OpenFriendList()
     {
         Debug.Log("Request friend list");
+        NetworkTools.Send(new FriendList());
         // Cleared again by OnFriendListReceived; until then Update keeps the new game button
         // disabled and the update queue paused.
         waitingForResponse = true;
@@ -358,6 +361,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
         if (matchId != 0)
         {
             waitingForResponse = true;
+            NetworkTools.Send(new MatchInfo(matchId));
         }
     }
     #endregion
@@ -436,6 +440,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
                                       int[] opponentTimes,
                                       int hoursLeft)
     {
+        waitingForResponse = false;
     }
 
     /// <summary>
@@ -674,6 +679,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
         {
             return;
         }
+        NetworkTools.Send(new MatchInfo(MatchType.Friend, mpf.PData.UserId));
         // Return here closes the friend list panel, because it is open whenever a friend row is
         // clicked.
         Return();
@@ -681,6 +687,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
 
     private void OnAcceptFriendShip(MultiplayerFriend mpf)
     {
+        NetworkTools.Send(new FriendList(mpf.PData.UserId, true));
     }
 
     private void OnDeleteFriend(MultiplayerFriend mpf)
@@ -697,6 +704,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
     {
         if (result && deleteFriend != null)
         {
+            NetworkTools.Send(new FriendList(deleteFriend.PData.UserId, false));
         }
         else if (deleteFriend == null)
         {

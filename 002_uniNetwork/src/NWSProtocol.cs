@@ -17,6 +17,7 @@ public class PacketKeyAuthReq
 	
 	public string name; // Login ID
     public string uuid; // Device ID
+    public int imageID; // profile image, kept by a join
 }
 
 [System.Serializable]

@@ -115,8 +115,10 @@ public class PuzzleListEditor : MonoBehaviour
 	    }
 
 
-        // The kept list is read here but is not applied to the Export flags.
         List<PuzzleData> puzzles = LoadConfigFromFile();
+        if (puzzles != null)
+            foreach (PuzzleData pData in puzzles)
+                SetPuzzleData(pData.GCardId, pData.GCardTListId);
         Tile.DisableTiles();
 	}
 

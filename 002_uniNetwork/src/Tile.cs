@@ -168,11 +168,11 @@ public class Tile : MonoBehaviour
 	{
 		TileLayout lay = layouts[layoutId];
 
-		// Flipped layouts add a 180 degree roll; the yaw is offset by -180.
+		// Flipped layouts add a 180 degree roll.
 		if(lay.flipped)			
-			rotTarget = Quaternion.Euler(0, lay.rotation - 180, 180);
+			rotTarget = Quaternion.Euler(0, lay.rotation, 180);
 		else
-			rotTarget = Quaternion.Euler(0, lay.rotation - 180, 0);
+			rotTarget = Quaternion.Euler(0, lay.rotation, 0);
 
 		flyTarget = Vector3.zero;
 

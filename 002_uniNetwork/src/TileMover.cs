@@ -413,10 +413,7 @@ public class TileMover : MonoBehaviour
 		Offset = new Vector3(xLocal + 0.5f, myRenderer.bounds.extents.y, yLocal + 0.5f);
 		Offset -= myRenderer.bounds.extents;
 
-		if (currentFacing == 2)
-			rOffset = Quaternion.Euler(transform.eulerAngles) * Offset;
-		else
-			rOffset = Quaternion.Euler(-transform.eulerAngles) * Offset;
+		rOffset = Quaternion.Euler(-transform.eulerAngles) * Offset;
 	}
 
 	void MoveTo(Vector3 newPosition)

@@ -341,6 +341,7 @@ public class _MultiplayerMenu : IScreen
             // hash password from text input
             password = uniNetwork.NetworkTools.HashPassword(username, password);
         }
+        uniNetwork.NetworkTools.StoreUserCredentials(username, password, icon);
 
         if (this.isLoginScreen)
         {

@@ -1,9 +1,11 @@
 // Stand-in for the game's HTTP game server (login, matches, rewards, ranks), for running the game's multiplayer screens without it.
-// Usage: GameServer PORT XML_MP_CARDS.txt (port 0 = a free one). Users and matches live in memory.
+// Usage: GameServer PORT XML_MP_CARDS.txt (port 0 = a free one), or GameServer.Start in-process.
+// Users and matches live in memory, one set per started server.
 // Each packet comes as GET /path?packet=JSON (the shapes of NWSProtocol.cs); the reply is the JSON
 // answer, or "lock" while the same client (its session cookie) has a request in hand.
 // Opponent: every match is against a stand-in who takes 15 + 15 * level seconds; the player wins when
 // faster. A forced completion is a defeat with no time of the player's.
+// The puzzles are drawn with a fixed seed, so a run repeats.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,28 +28,37 @@ class MatchRewardRes { public int key = 10; public int totalGemCount; public flo
 class RankListItem { public int rank; public string name; public int score; }
 class RankRes { public int key = 12; public List<RankListItem> ranks = new List<RankListItem>(); public int currentPageTopRanker; public bool result; }
 
-class User { public int id; public string uuid; public string name; public int image; public int gems; }
+class User { public string sid = Guid.NewGuid().ToString("N"); public int id; public string uuid; public string name; public int image; public int gems; }
 class Match { public int id; public User user; public int level; public List<MatchInformation> tiles; public DateTime start; public bool done; public float myTime; public float opponentTime; public int winnerID; public bool rewarded; }
 
-static class GameServer
+public class GameServer
 {
     const int OpponentId = -1;
     static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
-    static readonly object sync = new object();
-    static readonly List<User> users = new List<User>();
-    static readonly List<Match> matches = new List<Match>();
-    static readonly Dictionary<string, User> sessions = new Dictionary<string, User>();
-    static readonly HashSet<string> busy = new HashSet<string>();
-    static readonly Random random = new Random();
-    static List<List<MatchInformation>> puzzles;
+    readonly object sync = new object();
+    readonly List<User> users = new List<User>();
+    readonly List<Match> matches = new List<Match>();
+    readonly HashSet<string> busy = new HashSet<string>();
+    readonly Random random = new Random(1);
+    List<List<MatchInformation>> puzzles;
 
     static void Main(string[] args)
     {
+        Console.WriteLine("listening " + Start(int.Parse(args[0]), args[1]));
+        Thread.Sleep(Timeout.Infinite);
+    }
+
+    /// <summary>
+    /// Starts a server on 127.0.0.1 (port 0: a free one) with the puzzles of that file, answering on
+    /// threads of its own; returns its address, with no slash at the end.
+    /// </summary>
+    public static string Start(int port, string puzzlesPath)
+    {
+        GameServer server = new GameServer();
         // The exported puzzles (PuzzleListEditor.ExportXMLNew), easiest (fewest tiles) first.
-        puzzles = XDocument.Load(args[1]).Descendants("TileComposition")
+        server.puzzles = XDocument.Load(puzzlesPath).Descendants("TileComposition")
             .Select(c => c.Elements("Tile").Select(t => new MatchInformation { id = (int)t.Element("TileId"), xpos = (int)t.Element("xPos"), ypos = (int)t.Element("yPos"), lId = (int)t.Element("LayoutId") }).ToList())
             .OrderBy(p => p.Count).ToList();
-        int port = int.Parse(args[0]);
         if (port == 0)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -58,27 +69,27 @@ static class GameServer
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
-        Console.WriteLine("listening http://127.0.0.1:" + port + "/");
-        while (true)
+        Thread loop = new Thread(() =>
         {
-            HttpListenerContext context = listener.GetContext();
-            ThreadPool.QueueUserWorkItem(_ => Handle(context));
-        }
+            while (true)
+            {
+                HttpListenerContext context = listener.GetContext();
+                ThreadPool.QueueUserWorkItem(_ => server.Handle(context));
+            }
+        });
+        loop.IsBackground = true;
+        loop.Start();
+        return "http://127.0.0.1:" + port;
     }
 
-    static void Handle(HttpListenerContext context)
+    void Handle(HttpListenerContext context)
     {
+        // The session cookie names the account that a login or join has found for the device.
         Cookie cookie = context.Request.Cookies["sid"];
-        string sid = cookie == null ? null : cookie.Value;
+        string sid = cookie == null ? "" : cookie.Value;
         string body = null;
         lock (sync)
         {
-            if (sid == null || !sessions.ContainsKey(sid))
-            {
-                sid = Guid.NewGuid().ToString("N");
-                sessions[sid] = null;
-                context.Response.AppendCookie(new Cookie("sid", sid, "/"));
-            }
             if (!busy.Add(sid))
                 body = "lock";
         }
@@ -93,8 +104,14 @@ static class GameServer
                 while (packet.EndsWith("}{}"))
                     packet = packet.Substring(0, packet.Length - 2);
                 Req req = JsonSerializer.Deserialize<Req>(packet, json);
+                string path = context.Request.Url.AbsolutePath;
                 lock (sync)
-                    body = JsonSerializer.Serialize(Answer(context.Request.Url.AbsolutePath, req, sid), json);
+                {
+                    body = JsonSerializer.Serialize(Answer(path, req, users.Find(u => u.sid == sid)), json);
+                    User device = users.Find(u => u.uuid == req.uuid && req.uuid != null);
+                    if (device != null && (path == "/login" || path == "/join"))
+                        context.Response.AppendCookie(new Cookie("sid", device.sid, "/"));
+                }
             }
             catch (Exception e)
             {
@@ -114,16 +131,14 @@ static class GameServer
         context.Response.Close();
     }
 
-    static object Answer(string path, Req req, string sid)
+    object Answer(string path, Req req, User me)
     {
-        User me = sessions[sid];
         switch (path)
         {
             case "/login":
             {
                 // result is false for an existing account; a device without one gets userID 0.
                 me = users.Find(u => u.uuid == req.uuid);
-                sessions[sid] = me;
                 return me == null ? new AuthRes { result = true } : Auth(me, false);
             }
             case "/namecheck":
@@ -138,10 +153,8 @@ static class GameServer
                         return new AuthRes { result = true };
                     me = new User { id = users.Count + 1, uuid = req.uuid, name = req.name, image = req.imageID };
                     users.Add(me);
-                    sessions[sid] = me;
                     return Auth(me, true);
                 }
-                sessions[sid] = me;
                 return Auth(me, false);
             }
             case "/newgame":
@@ -198,23 +211,23 @@ static class GameServer
         return new MatchCompleteRes();
     }
 
-    static AuthRes Auth(User u, bool created)
+    AuthRes Auth(User u, bool created)
     {
         return new AuthRes { userID = u.id, userName = u.name, totalGemCount = u.gems, rank = RankOf(u), result = created };
     }
 
-    static User FindByName(string name)
+    User FindByName(string name)
     {
         return users.Find(u => string.Equals(u.name, name, StringComparison.OrdinalIgnoreCase));
     }
 
     // Most gems first; an older account first on a tie.
-    static List<User> Ladder()
+    List<User> Ladder()
     {
         return users.OrderByDescending(u => u.gems).ThenBy(u => u.id).ToList();
     }
 
-    static int RankOf(User u)
+    int RankOf(User u)
     {
         return Ladder().IndexOf(u) + 1;
     }

@@ -2,6 +2,7 @@
 // It speaks the framing of stubs/DarkstarSharp/SimpleClient.cs on 127.0.0.1, keeps accounts, friends
 // and friend duels in memory and answers the command layouts of 002_uniNetwork/src/uniNetwork/Commands.
 // Usage: SocketServer [port]   (0 or none: a free port). The first line printed is "listening 127.0.0.1:PORT".
+// SocketServer.Start(port) starts it in another program's process (the example host, the tests).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
-static class SocketServer
+public static class SocketServer
 {
     // frame opcodes
     const byte LOGIN_REQUEST = 1, LOGIN_SUCCESS = 2, LOGIN_FAILURE = 3, SESSION_MESSAGE = 4,
@@ -56,16 +57,31 @@ static class SocketServer
 
     static void Main(string[] args)
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, args.Length > 0 ? int.Parse(args[0]) : 0);
+        Console.WriteLine("listening 127.0.0.1:" + Start(args.Length > 0 ? int.Parse(args[0]) : 0));
+        Thread.Sleep(Timeout.Infinite);
+    }
+
+    /// <summary>
+    /// Starts the server on 127.0.0.1 (port 0: a free one) on a background thread of its own and
+    /// returns its port. Servers started in one process share the accounts.
+    /// </summary>
+    public static int Start(int port)
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
-        Console.WriteLine("listening 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-        while (true)
+        Thread accepting = new Thread(() =>
         {
-            TcpClient connection = listener.AcceptTcpClient();
-            Thread thread = new Thread(() => Serve(connection));
-            thread.IsBackground = true;
-            thread.Start();
-        }
+            while (true)
+            {
+                TcpClient connection = listener.AcceptTcpClient();
+                Thread thread = new Thread(() => Serve(connection));
+                thread.IsBackground = true;
+                thread.Start();
+            }
+        });
+        accepting.IsBackground = true;
+        accepting.Start();
+        return ((IPEndPoint)listener.LocalEndpoint).Port;
     }
 
     static void Serve(TcpClient connection)

@@ -73,13 +73,18 @@ namespace uniNetwork
         }
 
         /// <summary>
-        /// Does not store a password, so LoadUserCredentials only succeeds if "password" was
-        /// written elsewhere.
+        /// Does not store a password; the overload below also stores the password hash.
         /// </summary>
         public static void StoreUserCredentials(string username, int icon)
         {
             PlayerPrefs.SetString("username", username);
             PlayerPrefs.SetInt("icon", icon);
+        }
+
+        public static void StoreUserCredentials(string username, string passwordHash, int icon)
+        {
+            StoreUserCredentials(username, icon);
+            PlayerPrefs.SetString("password", passwordHash);
         }
 
         public static void SetUserCredentialsValid(bool valid)
@@ -269,6 +274,7 @@ namespace uniNetwork
             {
                 return;
             }
+            theClient.OnStateChange -= OnClientStateChanged;
             theClient.Disconnect(true);
             theClient = null;
             Log("Disconnected");

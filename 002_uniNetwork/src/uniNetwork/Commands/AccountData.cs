@@ -60,7 +60,7 @@ namespace uniNetwork.Commands
                     break;
 
                 case OperationResult.ID.Login_Credentials:
-                    NetworkTools.StoreUserCredentials(this.name, this.icon);
+                    NetworkTools.StoreUserCredentials(this.name, this.pwHash, this.icon);
                     NetworkTools.SetUserCredentialsValid(true);
                     break;
 
@@ -97,6 +97,7 @@ namespace uniNetwork.Commands
             {
                 return;
             }
+            NetworkTools.Send(accData);
         }
 
         /// <summary>
@@ -112,6 +113,10 @@ namespace uniNetwork.Commands
             {
                 return;
             }
+            AccountData accData = new AccountData();
+            accData.result = OperationResult.ID.Login_KeyRecovery;
+            accData.key = key;
+            NetworkTools.Send(accData);
         }
     }
 }

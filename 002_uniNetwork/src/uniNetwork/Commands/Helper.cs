@@ -35,6 +35,7 @@ namespace uniNetwork.Commands
                 {CommandType.FriendList, typeof(FriendList) },
                 {CommandType.FriendInfo, typeof(FriendInfo) },
                 {CommandType.Highscore, typeof(Highscore) },
+                {CommandType.ServerResponse, typeof(ServerResponse) },
             };
         }
     }

@@ -3,15 +3,6 @@ using UnityEngine;
 namespace uniNetwork.NetworkPackets.RequestPackets
 {
     /// <summary>
-    /// The login packet with the chosen profile image, which the server shows in match lists.
-    /// </summary>
-    [System.Serializable]
-    public class GameJoinReqPacket : PacketKeyAuthReq
-    {
-        public int imageID;
-    }
-
-    /// <summary>
     /// Makes this device's account. PacketDispatcher takes the reply on like a login; a name that
     /// is taken comes back with userID 0 and is told on the menu.
     /// </summary>
@@ -19,7 +10,7 @@ namespace uniNetwork.NetworkPackets.RequestPackets
     {
         public void GameJoinReq(MultiplayerMenu menu, string name, int profileImageId)
         {
-            GameJoinReqPacket req = new GameJoinReqPacket();
+            PacketKeyAuthReq req = new PacketKeyAuthReq();
             req.name = name;
             req.uuid = GameLogin.DeviceId;
             req.imageID = profileImageId;
