@@ -568,6 +568,7 @@ public static class GameScene
 		friend.AcceptFriendShipButton = Btn(row.transform, "Accept", "MultiplayerFriend.Accept", friend, "OnAcceptFriendShip");
 		friend.DuelFriendButton = Btn(row.transform, "Duel", "MultiplayerFriend.Duel", friend, "OnDuelFriend");
 		Btn(row.transform, "Remove", "MultiplayerFriend.Remove", friend, "OnRemoveFriend");
+		friend.WaitingForAcceptText = Label(row.transform, "WaitingForAcceptText", "MultiplayerFriend.Waiting");
 		Fill(friend);
 		EngineHost.MakePrefab(row);
 		return friend;
