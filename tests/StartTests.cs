@@ -42,3 +42,29 @@ public class StartTests
         Assert.Contains("screen: mainmenu", TestGame.Run(host, "click TapToStart", "wait 1", "screen"));
     }
 }
+
+public class ScreenChangeTests
+{
+    // A screen that moves on as it shows, as the multiplayer login does when it is already online.
+    class MovesOnAsItShows : IScreen
+    {
+        public override void Show()
+        {
+            base.Show();
+            Game.SetNextScreen(ScreenID.credits);
+        }
+    }
+
+    [Fact]
+    public void AScreenThatMovesOnAsItShowsStillFadesToTheNext()
+    {
+        Host host = TestGame.NewHost();
+        MovesOnAsItShows screen = new GameObject("MovesOn").AddComponent<MovesOnAsItShows>();
+        screen.id = ScreenID.undef;
+        screen.overlay = Game.actScreen.overlay;
+        Game.instance.screens.Insert(0, screen);
+
+        Game.SetNextScreen(ScreenID.undef);
+        Assert.Contains("screen: credits\n", TestGame.Run(host, "wait 2", "screen"));
+    }
+}

@@ -90,8 +90,9 @@ public class IScreen : IClickReciever {
 	
 	public virtual void OnFadeOutComplete() {
 		gameObject.SetActive(false);
-		Game.OnScreenClosed(this);
+		// The fade-in is asked for first, so a next screen that moves on in its Show keeps its fade.
 		overlay.Show(false);
+		Game.OnScreenClosed(this);
 	}
 	
 	public virtual void OnFade( float _progress ) {

@@ -20,12 +20,14 @@ public class Overlay : MonoBehaviour
 
     private void Update()
     {		
-        if (show && alpha < 1)
+        if (show && alpha <= 1)
 		{
 			alpha += fadeSpeed * Time.deltaTime;
 			// Only the frame on which alpha crosses 1 reports completion instead of a fade step.
+			// alpha is held at 1, so a screen that closes in that same frame completes its fade too.
 			if (alpha >= 1)
 			{
+				alpha = 1;
 				Game.actScreen.OnFadeOutComplete();	
 			}
 			else
