@@ -764,9 +764,10 @@ public static class GameScene
 	public static T Fill<T>(T component, params string[] skip) where T : Component
 	{
 		Type[] uiTypes = { typeof(Text), typeof(Image), typeof(Button), typeof(InputField), typeof(Toggle), typeof(ScrollRect), typeof(PulseButtonAnimation) };
-		foreach (FieldInfo field in SerializedFields(component.GetType()))
+		foreach (FieldInfo field in EngineHost.SerializedFields(component.GetType()))
 		{
-			if (Array.IndexOf(skip, field.Name) >= 0 || field.GetValue(component) != null)
+			// The engine's own base classes keep their defaults.
+			if (field.DeclaringType.Assembly == typeof(Object).Assembly || Array.IndexOf(skip, field.Name) >= 0 || field.GetValue(component) != null)
 				continue;
 			Type type = field.FieldType;
 			if (type == typeof(string) && field.Name.EndsWith("LocaId"))
@@ -781,24 +782,6 @@ public static class GameScene
 				field.SetValue(component, UI(field.Name, component.transform).AddComponent(type));
 		}
 		return component;
-	}
-
-	/// <summary>
-	/// The fields that the engine serializes: public or [SerializeField], not static, readonly or
-	/// [NonSerialized]; the engine's own base classes excluded.
-	/// </summary>
-	static List<FieldInfo> SerializedFields(Type type)
-	{
-		List<FieldInfo> fields = new List<FieldInfo>();
-		for (; type != null && type.Assembly != typeof(Object).Assembly && type != typeof(object); type = type.BaseType)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false))
-					fields.Add(field);
-			}
-		}
-		return fields;
 	}
 
 	public static void SetField(object target, string name, object value)

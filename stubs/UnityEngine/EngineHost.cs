@@ -74,6 +74,9 @@ namespace UnityEngine
             }
         }
 
+        // The fields that the engine saves in a scene, for a host that gives a scene its values.
+        public static FieldInfo[] SerializedFields(Type type) { return Serialization.Fields(type); }
+
         public static IEnumerable<GameObject> AllGameObjects
         {
             get
