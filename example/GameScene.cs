@@ -449,7 +449,7 @@ public static class GameScene
 		MultiplayerMatchManager match = Screen<MultiplayerMatchManager>("MultiplayerMatch", ScreenID.multiplayerMatch, ScreenID.multiplayerGame, true);
 		match.PlayMatchScreen = playMatch;
 		match.PlayButton = Btn(match.transform, "Play", "MultiplayerMatch.Play", match, "OnMatchSelected", 0);
-		match.MatchInfos = new MatchManager[3];
+		match.MatchInfos = new MatchManager[5];
 		for (int i = 0; i < match.MatchInfos.Length; i++)
 		{
 			MatchManager round = match.MatchInfos[i] = UI<MatchManager>("Round" + (i + 1), match.transform);
@@ -547,7 +547,13 @@ public static class GameScene
 		status.ImageMgr = ProfileImages(row.transform);
 		status.IconBackground = UI<Image>("IconBackground", row.transform).gameObject;
 		status.LevelIndicator = new List<GameObject> { UI<Image>("Level1", row.transform).gameObject, UI<Image>("Level2", row.transform).gameObject, UI<Image>("Level3", row.transform).gameObject };
-		status.RoundsStates = new Image[] { UI<Image>("Round1", row.transform), UI<Image>("Round2", row.transform), UI<Image>("Round3", row.transform) };
+		status.RoundsStates = new Image[5];
+		for (int i = 0; i < status.RoundsStates.Length; i++)
+			status.RoundsStates[i] = UI<Image>("Round" + (i + 1), row.transform);
+		status.WinSprite = Sprite("win");
+		status.LostSprite = Sprite("lost");
+		status.DrawSprite = Sprite("draw");
+		status.UnplayedSprite = Sprite("unplayed");
 		status.WaitForOpponent = "MultiplayerGameStatus.WaitForOpponent";
 		status.MatchLostResultIcon = UI<Image>("MatchLostResultIcon", row.transform).gameObject;
 		// The opponent's part, hidden while the row waits for one.

@@ -21,7 +21,7 @@ public static class Program
 			Environment.SetEnvironmentVariable("GAME_SERVER_HOST", GameServer.Start(0, UnityEngine.EngineHost.DataPath + "/XML_MP_CARDS.txt"));
 		// The socket server's stand-in likewise, unless DARKSTAR_PORT names a running one.
 		if (Environment.GetEnvironmentVariable("DARKSTAR_PORT") == null)
-			Environment.SetEnvironmentVariable("DARKSTAR_PORT", SocketServer.Start(0).ToString());
+			Environment.SetEnvironmentVariable("DARKSTAR_PORT", SocketServer.Start(0, UnityEngine.EngineHost.DataPath + "/XML_MP_CARDS.txt").ToString());
 		host.LoadScene(scene);
 		string line;
 		while (!host.Finished && (line = input.ReadLine()) != null)

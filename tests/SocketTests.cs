@@ -27,7 +27,7 @@ public class SocketTests
 	static Host Phone(string prefs = null, string scene = "socket")
 	{
 		if (port == null)
-			port = SocketServer.Start(0).ToString();
+			port = SocketServer.Start(0, EngineHost.DataPath + "/XML_MP_CARDS.txt").ToString();
 		Environment.SetEnvironmentVariable("DARKSTAR_PORT", port);
 		EngineHost.LogToConsole = false;
 		Host phone = new Host(null, prefs ?? Path.Combine(Path.GetTempPath(), "socket-tests-" + Path.GetRandomFileName()));
@@ -152,10 +152,7 @@ public class SocketTests
 		TestGame.Run(hank, "click SingleButton", "click AddFriend", "type Input gina", "click YesButton");
 		Until(hank, "FriendName: \"gina\"");
 
-		Host gina = Phone(ginaPrefs);
-		gina.Execute("click Multiplayer");
-		Until(gina, "screen: multiplayerChooseMode");
-		TestGame.Run(gina, "click Friends", "wait 1", "click FriendListButton");
+		Host gina = FriendList(ginaPrefs);
 		Assert.Contains("[Accept]", Until(gina, "FriendName: \"hank\""));
 		gina.Execute("click Accept");
 		Until(gina, "[Duel]");
@@ -170,6 +167,52 @@ public class SocketTests
 		Assert.Contains("Remove hank from your friends?", gina.Execute("screen"));
 		gina.Execute("click YesButton");
 		Until(gina, "FriendName: \"hank\"", false);
+	}
+
+	// The phone logs in with its stored credentials and opens the friend list.
+	static Host FriendList(string prefs)
+	{
+		Host phone = Phone(prefs);
+		phone.Execute("click Multiplayer");
+		Until(phone, "screen: multiplayerChooseMode");
+		TestGame.Run(phone, "click Friends", "wait 1", "click FriendListButton");
+		return phone;
+	}
+
+	[Fact]
+	public void AFriendDuelShowsOnBothPhonesAndARoundPassesTheTurn()
+	{
+		string ottoPrefs = Path.Combine(Path.GetTempPath(), "socket-tests-" + Path.GetRandomFileName());
+		Host otto = Phone(ottoPrefs);
+		CreateAccount(otto, "otto", "ottopass");
+		string noraPrefs = Path.Combine(Path.GetTempPath(), "socket-tests-" + Path.GetRandomFileName());
+		Host nora = Phone(noraPrefs);
+		CreateAccount(nora, "nora", "norapass");
+		TestGame.Run(nora, "click Friends", "wait 1", "click FriendListButton", "wait 1", "click AddFriend", "type Input otto", "click YesButton");
+		Until(nora, "FriendName: \"otto\"");
+
+		otto = FriendList(ottoPrefs);
+		Until(otto, "[Accept]");
+		otto.Execute("click Accept");
+		Until(otto, "[Duel]");
+		otto.Execute("click Duel");
+		Until(otto, "\"nora\" \"X\" (UserIcon) \"X\" \"Your turn\" (pulsing)");
+		otto.Execute("click GameStatus(Clone)");
+		Assert.Contains("MatchOutcome: \"Your turn\"", Until(otto, "screen: multiplayerMatch"));
+		otto.Execute("click Play");
+		Assert.Contains("HeaderText: \"Round 1\"", Until(otto, "table:"));
+		TestGame.Run(otto, "set MultiplayerPlay MaxCompletionTime 5", "wait 6");
+		Until(otto, "(UserIcon) \"5.00\" \"Opponent's turn\"");
+
+		// The other phone, offline meanwhile, gets the duel after its friend list.
+		nora = FriendList(noraPrefs);
+		Until(nora, "FriendName: \"otto\"");
+		nora.Execute("click ReturnButton");
+		Until(nora, "\"otto\" \"5.00\" (UserIcon) \"X\" \"Your turn\" (pulsing)");
+		nora.Execute("click GameStatus(Clone)");
+		string match = Until(nora, "screen: multiplayerMatch");
+		Assert.Contains("[Play] \"Play\"\n", match);
+		Assert.Contains("MatchOutcome: \"Your turn\"", match);
 	}
 
 	[Fact]
@@ -311,6 +354,48 @@ public class SocketTests
 		Assert.Contains("Warning: No registered command instance for type = 99", EngineHost.LogLines);
 	}
 
+	/// <summary>
+	/// A duel's row as its MatchInfo arrives: status and round states from the times and the turn, the
+	/// finished match's result, an expired one, and a cancelled one's row gone.
+	/// </summary>
+	[Fact]
+	public void DuelRowsFollowTheirMatchInfo()
+	{
+		TestGame.NewHost();
+		MultiplayerGame games = (MultiplayerGame)Game.instance.screens.Find(s => s.id == ScreenID.multiplayerGame);
+		games.CurrentMatchType = MatchType.Friend;
+		IMultiplayer callbacks = games;
+		callbacks.OnPlayerInfo(3, "bob", 1, 5);
+		callbacks.OnMatchInfoReceived(7, MatchType.Invalid, true, 3, 2, new[] { 3000, 9000, 0, 0, 0 }, new[] { 5000, 4000, 0, 0, 0 }, 72);
+		MultiplayerGameStatus row = games.friendGamesParent.GetChild(0).GetComponent<MultiplayerGameStatus>();
+		Assert.Equal(MultiplayerGameStatus.OnlineGameStatus.WaitPlayerResponse, row.CurrentGameStatus);
+		Assert.Equal("Your turn", row.MatchResultText.text);
+		Assert.Equal(new[] { row.WinSprite, row.LostSprite, row.UnplayedSprite, row.UnplayedSprite, row.UnplayedSprite }, Array.ConvertAll(row.RoundsStates, image => image.sprite));
+		Assert.Equal(("bob", "12.00", "9.00"), (row.OpponentNameText.text, row.MyTimeText.text, row.OpponentTimeText.text));
+		Assert.True(row.IsGameActive);
+
+		// Finished: more rounds won wins; a forfeited round (1000000 ms) of the opponent's is a win by
+		// forfeit. The same match keeps its row.
+		callbacks.OnMatchInfoReceived(7, MatchType.Invalid, false, 3, 5, new[] { 3000, 9000, 2000, 1000, 5000 }, new[] { 5000, 4000, 6000, 1000000, 1000 }, 72);
+		Assert.Equal(1, games.friendGamesParent.childCount);
+		Assert.Equal("Won (opponent gave up)", row.MatchResultText.text);
+		Assert.False(row.IsGameActive);
+		callbacks.OnMatchInfoReceived(7, MatchType.Invalid, false, 3, 5, new[] { 3000, 9000, 7000, 1000, 5000 }, new[] { 5000, 4000, 6000, 2000, 1000 }, 72);
+		Assert.Equal(MultiplayerGameStatus.OnlineGameStatus.Lost, row.CurrentGameStatus);
+		Assert.True(row.MatchLostResultIcon.activeSelf);
+
+		callbacks.OnMatchInfoReceived(8, MatchType.Invalid, true, 3, 0, new int[5], new int[5], 0);
+		// Finished rows are sorted together, the newer first.
+		MultiplayerGameStatus expired = games.friendGamesParent.GetChild(0).GetComponent<MultiplayerGameStatus>();
+		Assert.Equal("Expired", expired.MatchResultText.text);
+		Assert.False(expired.IsGameActive);
+
+		callbacks.OnMatchInfoReceived(-7, MatchType.Invalid, false, 0, 0, null, null, 0);
+		EngineHost.Frame(EngineHost.FrameTime);
+		Assert.True(row == null);
+		Assert.Equal(1, games.friendGamesParent.childCount);
+	}
+
 	[Fact]
 	public void NegativeCountsAreRefused()
 	{
@@ -365,7 +450,7 @@ public class SocketTests
 	public void TheClientsStateFollowsTheSession()
 	{
 		if (port == null)
-			port = SocketServer.Start(0).ToString();
+			port = SocketServer.Start(0, EngineHost.DataPath + "/XML_MP_CARDS.txt").ToString();
 		Environment.SetEnvironmentVariable("DARKSTAR_PORT", port);
 		EngineHost.Reset();
 		List<Client.State> states = new List<Client.State>();

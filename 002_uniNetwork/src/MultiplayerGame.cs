@@ -441,6 +441,47 @@ public class MultiplayerGame : IScreen, IMultiplayer
                                       int hoursLeft)
     {
         waitingForResponse = false;
+        // matchType is never read from the wire; the screen's mode decides the list.
+        var data = FindMatchData(Math.Abs(matchId));
+        var matches = (data != null ? data.matchType : CurrentMatchType) == MatchType.Friend ? activeFriendMatches : activeRankedMatches;
+        // A negative id is a cancelled match: its row goes.
+        if (matchId <= 0)
+        {
+            if (data != null)
+            {
+                Destroy(matches[data].gameObject);
+                matches.Remove(data);
+            }
+            return;
+        }
+
+        if (data == null)
+        {
+            data = new MatchData(matchId, CurrentMatchType);
+            var row = Instantiate<MultiplayerGameStatus>(prefabGameStatus);
+            row.transform.SetParent(CurrentMatchType == MatchType.Friend ? friendGamesParent : rankedGamesParent, false);
+            row.onPlayMatch = OnStartMatch;
+            row.onDeleteMatch = OnDeleteMatch;
+            matches.Add(data, row);
+        }
+        data.IsPlayerTurn = isLocalPlayerTurn;
+        data.round = round;
+        data.times = times;
+        data.opponentTimes = opponentTimes;
+        data.hourseLeftBeforeExpire = hoursLeft;
+        data.opponentProfile = FindProfile(opponentId);
+        // An opponent not seen yet is asked for; OnProfileUpdated refreshes the row with the answer.
+        if (data.opponentProfile == null)
+        {
+            data.opponentProfile = new ProfileData(opponentId);
+            playerProfiles.Add(data.opponentProfile);
+            NetworkTools.Send(new PlayerInfo(opponentId));
+        }
+
+        var gameStatus = matches[data];
+        gameStatus.UpdateInfo(data);
+        SortGames(gameStatus.transform.parent);
+        MatchHandler.UpdateStatus(matchId);
     }
 
     /// <summary>
@@ -609,8 +650,19 @@ public class MultiplayerGame : IScreen, IMultiplayer
         return null;
     }
 
+    /// <summary>
+    /// Refreshes the rows of the matches against that player.
+    /// </summary>
     void OnProfileUpdated(ProfileData pData)
     {
+        foreach (var entry in activeFriendMatches.Concat(activeRankedMatches))
+        {
+            if (entry.Key.opponentProfile.UserId == pData.UserId)
+            {
+                entry.Key.opponentProfile = pData;
+                entry.Value.UpdateInfo(entry.Key);
+            }
+        }
     }
 
     #endregion

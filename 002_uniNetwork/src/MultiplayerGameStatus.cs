@@ -157,6 +157,58 @@ public class MultiplayerGameStatus : MonoBehaviour {
 		ManageMode = MultiplayerGameStatus.ListManageMode.DestroyOnRefresh;
 		LOrder = MultiplayerGameStatus.ListOrder.Active;
 	}
+
+	/// <summary>
+	/// Fills the row from a socket match: the opponent, both players' summed times, one state per
+	/// round and the match's status. A finished match is won by the player who won more rounds; a
+	/// round time of 1000000 ms or more is a forfeit, and a won match with one is won by forfeit.
+	/// </summary>
+	public void UpdateInfo(MatchData matchData) {
+		GameMatchData = matchData;
+		MatchID = matchData.matchId;
+		OpponentProfileData = matchData.opponentProfile;
+		IsGameActive = !matchData.IsFinished && matchData.hourseLeftBeforeExpire > 0;
+		ManageMode = ListManageMode.KeepOnRefresh;
+
+		int myTime = 0, opponentTime = 0, wonRounds = 0;
+		opponentForfeit = false;
+		for(int i = 0; i < matchData.times.Length; i++) {
+			myTime += matchData.times[i];
+			opponentTime += matchData.opponentTimes[i];
+			opponentForfeit |= matchData.opponentTimes[i] >= 1000000;
+		}
+		// Sprites in the order of OnlineGameStatus: a round not yet played shows as unplayed.
+		Sprite[] roundSprites = { UnplayedSprite, UnplayedSprite, WinSprite, LostSprite, DrawSprite, UnplayedSprite, UnplayedSprite };
+		for(int i = 0; i < RoundsStates.Length; i++) {
+			OnlineGameStatus round = matchData.GetRoundResult(i);
+			RoundsStates[i].sprite = roundSprites[(int)round];
+			wonRounds += round == OnlineGameStatus.Won ? 1 : round == OnlineGameStatus.Lost ? -1 : 0;
+		}
+
+		if(matchData.IsFinished) {
+			CurrentGameStatus = wonRounds > 0 ? OnlineGameStatus.Won : wonRounds < 0 ? OnlineGameStatus.Lost : OnlineGameStatus.Draw;
+		}
+		else if(!IsGameActive) {
+			CurrentGameStatus = OnlineGameStatus.TimeOut;
+		}
+		else {
+			CurrentGameStatus = matchData.IsPlayerTurn ? OnlineGameStatus.WaitPlayerResponse : OnlineGameStatus.WaitEnemyResponse;
+		}
+		string[] statusLocaIds = { WaitOppLocaId, WaitPlayerLocaId, opponentForfeit ? ForfeitWonLocaId : WonLocaId, LostLocaId, DrawLocaId, ExpireLocaId };
+		MatchResultText.text = LocaManager.GetString(statusLocaIds[(int)CurrentGameStatus]);
+		MatchLostResultIcon.SetActive(CurrentGameStatus == OnlineGameStatus.Lost);
+		for(int i = 0; i < LevelIndicator.Count; i++) {
+			LevelIndicator[i].SetActive(false);
+		}
+
+		OpponentNameText.text = OpponentProfileData.UserName;
+		if(OpponentProfileData.IsValid) {
+			OpponentIcon.sprite = ImageMgr.ProfileSprites[OpponentProfileData.Icon];
+		}
+		MyTimeText.text = myTime == 0 ? "X" : (myTime / 1000f).ToString("N2");
+		OpponentTimeText.text = opponentTime == 0 ? "X" : (opponentTime / 1000f).ToString("N2");
+		PulseAnimator.Pulse(CurrentGameStatus == OnlineGameStatus.WaitPlayerResponse);
+	}
 	
 	/// <summary>
 	/// Appends a dot every Delay seconds and resets after three, e.g. "text.", "text..", "text...",
@@ -176,9 +228,11 @@ public class MultiplayerGameStatus : MonoBehaviour {
 
 	/// <summary>
 	/// Rows that are still waiting for an opponent have no reward to claim. While the request is
-	/// pending, the lists are locked and the row is greyed out.
+	/// pending, the lists are locked and the row is greyed out. A row filled from a socket match
+	/// opens its match screen instead.
 	/// </summary>
 	public void DoMatchReward() {
+		if(GameMatchData != null) { PlayMatch(); return; }
 		if(IsWaiting) return;
 		Singleton<PacketDispatcher>.Instance.MultiplayerGameStatus = this;
 		Singleton<PacketDispatcher>.Instance.MultiplayerGame.SetListsInteractable(false);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 using uniNetwork;
+using uniNetwork.Commands;
 using uniNetwork.NetworkPackets.RequestPackets;
 using uniNetwork.NetworkPackets;
 
@@ -22,6 +23,8 @@ public class MultiplayerPlayMatch : IScreen
     public string RoundLocaId;
 
     bool isClosing = false;
+    // Set for a match that InitPlayMatch handed in: its rounds go to the socket server.
+    bool isSocketMatch = false;
 
     public void InitPlayMatch(MatchData mData)
     {
@@ -30,18 +33,27 @@ public class MultiplayerPlayMatch : IScreen
 
 
     /// <summary>
-    /// Builds a ranked match from MatchController's current id and tiles, spins the wait icon every
-    /// frame until it is playable, then starts the round and timer.
+    /// A match handed in asks the server for its round's puzzle; otherwise a ranked match is built
+    /// from MatchController's current id and tiles. Spins the wait icon every frame until the round
+    /// is playable, then starts the round and timer.
     /// </summary>
     IEnumerator WaitForPlayableMatch()
     {
-        playMatchData = new MatchData(Singleton<MatchController>.Instance.MatchID, MatchType.Ranked);
-        playMatchData.SetCurrentRoundPuzzle(Singleton<MatchController>.Instance.xmlTiles);
+        if (isSocketMatch)
+        {
+            NetworkTools.Send(new RoundUpdate(playMatchData.matchId));
+            HeaderText.text = string.Format(LocaManager.GetString(RoundLocaId), playMatchData.round + 1);
+        }
+        else
+        {
+            playMatchData = new MatchData(Singleton<MatchController>.Instance.MatchID, MatchType.Ranked);
+            playMatchData.SetCurrentRoundPuzzle(Singleton<MatchController>.Instance.xmlTiles);
+        }
         
         WaitText.gameObject.SetActive(true);
         WaitImage.gameObject.SetActive(true);
 
-        while ( ! playMatchData.IsPlayable)
+        while ( ! playMatchData.IsPlayable || ! playMatchData.CurrentRound.IsInit)
 		{
             WaitImage.rectTransform.Rotate(0,0, Time.deltaTime * WaitImageRotationMultiplier);
             yield return new WaitForEndOfFrame();
@@ -68,6 +80,7 @@ public class MultiplayerPlayMatch : IScreen
         base.Show();
 
         isClosing = false;
+        isSocketMatch = playMatchData != null;
 		ElapsedTimeText.text = string.Format("{0} s", MaxCompletionTime);
 		HeaderText.text = string.Empty;
 
@@ -78,15 +91,32 @@ public class MultiplayerPlayMatch : IScreen
     {
         playMatchData.CurrentRound.RoundPuzzle.OnEndPuzzle -= OnPuzzleCompleted;
         // Only a solved puzzle is sent here. A timeout is sent from Update instead.
-        if (pCompleted.Completed)
+        if (pCompleted.Completed && isSocketMatch)
+        {
+            SendRoundTime((int)(pCompleted.CompletionTime * 1000));
+            base.Return();
+        }
+        else if (pCompleted.Completed)
             Singleton<MatchComplete>.Instance.Send();   
+    }
+
+    /// <summary>
+    /// The round's puzzle is hidden first: the reply may move the match on to its next round.
+    /// </summary>
+    void SendRoundTime(int timeInMs)
+    {
+        playMatchData.CurrentRound.HideRound();
+        NetworkTools.Send(new RoundUpdate(playMatchData.matchId, timeInMs));
     }
 
     public override void Close()
     {
         StopAllCoroutines();
 
-        playMatchData.CurrentRound.HideRound();
+        // Past a socket match's last round there is no current round left to hide.
+        if (playMatchData.CurrentRound != null)
+            playMatchData.CurrentRound.HideRound();
+        playMatchData = null;
 
         MessageWindowHandler.CloseMessage();
 
@@ -106,8 +136,12 @@ public class MultiplayerPlayMatch : IScreen
 		if(!retVal)
 			return;
 
-		// Sent with force before leaving, so confirming the exit still reports the match.
-		Singleton<MatchComplete>.Instance.Send(force:true);
+		// Sent with force before leaving, so confirming the exit still reports the match; a socket
+		// round gets the forfeit time.
+		if (isSocketMatch)
+			SendRoundTime(1000000);
+		else
+			Singleton<MatchComplete>.Instance.Send(force:true);
 		base.Return();
 	}
     
@@ -142,7 +176,10 @@ public class MultiplayerPlayMatch : IScreen
         if (!isClosing && playMatchData.CurrentRound.RoundPuzzle.CurrentTime >= MaxCompletionTime)
         {
             isClosing = true;
-            Singleton<MatchComplete>.Instance.Send();
+            if (isSocketMatch)
+                SendRoundTime((int)(playMatchData.CurrentRound.RoundPuzzle.CurrentTime * 1000));
+            else
+                Singleton<MatchComplete>.Instance.Send();
             MovementHandler.SetMovement(false);
             base.Return();
         }

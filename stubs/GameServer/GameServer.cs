@@ -2,7 +2,7 @@
 // Usage: GameServer PORT XML_MP_CARDS.txt (port 0 = a free one), or GameServer.Start in-process.
 // Users and matches live in memory, one set per started server.
 // Each packet comes as GET /path?packet=JSON (the shapes of NWSProtocol.cs); the reply is the JSON
-// answer, or "lock" while the same client (its session cookie) has a request in hand.
+// answer, or "lock" while the same known session (its session cookie) has a request in hand.
 // Opponent: every match is against a stand-in who takes 15 + 15 * level seconds; the player wins when
 // faster. A forced completion is a defeat with no time of the player's.
 // The puzzles are drawn with a fixed seed, so a run repeats.
@@ -88,9 +88,12 @@ public class GameServer
         Cookie cookie = context.Request.Cookies["sid"];
         string sid = cookie == null ? "" : cookie.Value;
         string body = null;
+        bool known;
         lock (sync)
         {
-            if (!busy.Add(sid))
+            // Requests of no known session (no login yet) are never held back.
+            known = users.Exists(u => u.sid == sid);
+            if (known && !busy.Add(sid))
                 body = "lock";
         }
         if (body == null)
@@ -121,8 +124,9 @@ public class GameServer
             }
             finally
             {
-                lock (sync)
-                    busy.Remove(sid);
+                if (known)
+                    lock (sync)
+                        busy.Remove(sid);
             }
         }
         byte[] bytes = Encoding.UTF8.GetBytes(body);

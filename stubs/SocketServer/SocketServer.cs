@@ -1,15 +1,20 @@
 // Stand-in for the game's socket server (the server side of the Darkstar socket protocol), for running the game's socket multiplayer on this machine.
 // It speaks the framing of stubs/DarkstarSharp/SimpleClient.cs on 127.0.0.1, keeps accounts, friends
 // and friend duels in memory and answers the command layouts of 002_uniNetwork/src/uniNetwork/Commands.
-// Usage: SocketServer [port]   (0 or none: a free port). The first line printed is "listening 127.0.0.1:PORT".
-// SocketServer.Start(port) starts it in another program's process (the example host, the tests).
+// A duel has five rounds, each with a puzzle of XML_MP_CARDS.txt drawn when the duel is made; the
+// players take turns, and the lower time takes a round.
+// Usage: SocketServer PORT XML_MP_CARDS.txt   (port 0: a free one). The first line printed is
+// "listening 127.0.0.1:PORT". SocketServer.Start(port, puzzlesPath) starts it in another program's
+// process (the example host, the tests).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 
 public static class SocketServer
 {
@@ -17,7 +22,7 @@ public static class SocketServer
     const byte LOGIN_REQUEST = 1, LOGIN_SUCCESS = 2, LOGIN_FAILURE = 3, SESSION_MESSAGE = 4,
         LOGOUT_REQUEST = 5, LOGOUT_SUCCESS = 6, CHANNEL_JOIN = 7, CHANNEL_MESSAGE = 9;
     // CommandType
-    const byte AccountData = 1, PlayerInfo = 2, MatchInfo = 3, FriendList = 5, FriendInfo = 6, Highscore = 7, ServerResponse = 8;
+    const byte AccountData = 1, PlayerInfo = 2, MatchInfo = 3, RoundUpdate = 4, FriendList = 5, FriendInfo = 6, Highscore = 7, ServerResponse = 8;
     // OperationResult.ID
     const int None = 0, Failed = 2, CreateAccount_Success = 3, CreateAccount_NameTaken = 4, Login_KeyRecovery = 6, Login_Credentials = 7;
     // MultiplayerGameStatus.FriendState
@@ -47,6 +52,10 @@ public static class SocketServer
     {
         public int Id;
         public Account A, B;
+        public Account Turn;        // who plays next; null once finished
+        public int Round;           // Rounds once finished
+        public int[] TimesA = new int[Rounds], TimesB = new int[Rounds];
+        public int[] Puzzles = new int[Rounds];
     }
 
     static readonly object locker = new object();
@@ -54,19 +63,25 @@ public static class SocketServer
     static readonly List<Session> players = new List<Session>();
     static readonly List<Match> matches = new List<Match>();
     static int nextMatchId = 1;
+    static readonly Random random = new Random(1);
+    static List<byte[]> puzzles;    // each puzzle's tiles: id, x, y, layout
 
     static void Main(string[] args)
     {
-        Console.WriteLine("listening 127.0.0.1:" + Start(args.Length > 0 ? int.Parse(args[0]) : 0));
+        Console.WriteLine("listening 127.0.0.1:" + Start(int.Parse(args[0]), args[1]));
         Thread.Sleep(Timeout.Infinite);
     }
 
     /// <summary>
     /// Starts the server on 127.0.0.1 (port 0: a free one) on a background thread of its own and
-    /// returns its port. Servers started in one process share the accounts.
+    /// returns its port. Servers started in one process share the accounts. The duels' puzzles come
+    /// from the file that PuzzleListEditor exports.
     /// </summary>
-    public static int Start(int port)
+    public static int Start(int port, string puzzlesPath)
     {
+        puzzles = XDocument.Load(puzzlesPath).Descendants("TileComposition")
+            .Select(c => c.Elements("Tile").SelectMany(t => new[] { (byte)(int)t.Element("TileId"), (byte)(int)t.Element("xPos"), (byte)(int)t.Element("yPos"), (byte)(int)t.Element("LayoutId") }).ToArray())
+            .ToList();
         TcpListener listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Thread accepting = new Thread(() =>
@@ -230,6 +245,10 @@ public static class SocketServer
         {
             MatchCommand(session, data);
         }
+        else if (type == RoundUpdate)
+        {
+            RoundCommand(session, data);
+        }
         else if (type == Highscore)
         {
             int userId = ReadInt(data);
@@ -306,6 +325,9 @@ public static class SocketServer
             match.Id = nextMatchId++;
             match.A = me;
             match.B = opponent;
+            match.Turn = me;
+            for (int i = 0; i < Rounds; i++)
+                match.Puzzles[i] = random.Next(puzzles.Count);
             matches.Add(match);
             SendMatch(me, match);
             SendMatch(opponent, match);
@@ -326,23 +348,73 @@ public static class SocketServer
         }
     }
 
-    // A new duel: the challenger's turn, round 0, no times yet.
+    // RoundUpdate: time 0 asks for the current round's puzzle; a time is the player's for that round.
+    // The turn passes to the other player; when both have played, the next round starts.
+    static void RoundCommand(Session session, BinaryReader data)
+    {
+        Account me = session.Account;
+        int id = ReadInt(data), time = ReadInt(data);
+        Match match = matches.Find(m => m.Id == id && (m.A == me || m.B == me));
+        if (match == null || match.Round >= Rounds)
+            return;
+        if (time == 0)
+        {
+            byte[] tiles = puzzles[match.Puzzles[match.Round]];
+            Reply(session, Command(RoundUpdate, w => { WriteInt(w, id); w.Write((byte)(tiles.Length / 4)); w.Write(tiles); }));
+            return;
+        }
+        if (match.Turn != me)
+            return;
+        Times(match, me)[match.Round] = time;
+        match.Turn = Other(match, me);
+        if (Times(match, match.Turn)[match.Round] != 0)
+            match.Round++;
+        if (match.Round == Rounds)
+            match.Turn = null;
+        SendMatch(me, match);
+        SendMatch(Other(match, me), match);
+    }
+
+    // The match as the player sees it: their turn, the opponent, the round, their times beside the
+    // opponent's.
     static void SendMatch(Account player, Match match)
     {
         SendTo(player, Command(MatchInfo, w =>
         {
             WriteInt(w, match.Id);
-            w.Write((byte)(player == match.A ? 1 : 0));
-            WriteInt(w, (player == match.A ? match.B : match.A).Id);
-            w.Write((byte)0);
+            w.Write((byte)(player == match.Turn ? 1 : 0));
+            WriteInt(w, Other(match, player).Id);
+            w.Write((byte)match.Round);
             w.Write((byte)Rounds);
-            for (int i = 0; i < Rounds * 2; i++)
-                WriteInt(w, 0);
+            for (int i = 0; i < Rounds; i++)
+            {
+                WriteInt(w, Times(match, player)[i]);
+                WriteInt(w, Times(match, Other(match, player))[i]);
+            }
             WriteInt(w, HoursToPlay);
         }));
     }
 
-    // The whole friend list, then each friend's info.
+    static Account Other(Match match, Account player)
+    {
+        return player == match.A ? match.B : match.A;
+    }
+
+    static int[] Times(Match match, Account player)
+    {
+        return player == match.A ? match.TimesA : match.TimesB;
+    }
+
+    // Rounds won less rounds lost in a match, as the player sees it: the lower time takes a round.
+    static int Score(Match match, Account player)
+    {
+        int score = 0;
+        for (int i = 0; i < Rounds; i++)
+            score += Math.Sign(Times(match, Other(match, player))[i] - Times(match, player)[i]);
+        return score;
+    }
+
+    // The whole friend list, then each friend's info, then each of the player's duels.
     static void SendFriends(Account player)
     {
         SendTo(player, Command(FriendList, w =>
@@ -353,20 +425,23 @@ public static class SocketServer
         }));
         foreach (int id in player.Friends.Keys)
             SendFriendInfo(player, accounts.Find(a => a.Id == id));
+        foreach (Match match in matches.FindAll(m => m.A == player || m.B == player))
+            SendMatch(player, match);
     }
 
-    // No matches are played on this server, so wins and losses stay 0.
+    // Wins and losses count the finished duels between the two.
     static void SendFriendInfo(Account player, Account friend)
     {
         int state = player.Friends.ContainsKey(friend.Id) ? player.Friends[friend.Id] : Invalid;
+        List<Match> finished = matches.FindAll(m => m.Round == Rounds && (m.A == player && m.B == friend || m.A == friend && m.B == player));
         SendTo(player, Command(FriendInfo, w =>
         {
             WritePlayer(w, friend, player);
             WriteInt(w, state);
             if (state != Removed)
             {
-                WriteInt(w, 0);
-                WriteInt(w, 0);
+                WriteInt(w, finished.Count(m => Score(m, player) > 0));
+                WriteInt(w, finished.Count(m => Score(m, player) < 0));
             }
         }));
     }
