@@ -53,7 +53,7 @@ public class MultiplayerPlayMatch : IScreen
         WaitText.gameObject.SetActive(true);
         WaitImage.gameObject.SetActive(true);
 
-        while ( ! playMatchData.IsPlayable || ! playMatchData.CurrentRound.IsInit)
+        while ( ! playMatchData.CurrentRound.IsInit)
 		{
             WaitImage.rectTransform.Rotate(0,0, Time.deltaTime * WaitImageRotationMultiplier);
             yield return new WaitForEndOfFrame();
@@ -91,20 +91,26 @@ public class MultiplayerPlayMatch : IScreen
     {
         playMatchData.CurrentRound.RoundPuzzle.OnEndPuzzle -= OnPuzzleCompleted;
         // Only a solved puzzle is sent here. A timeout is sent from Update instead.
-        if (pCompleted.Completed && isSocketMatch)
+        // A ranked match leaves on the server's reply, a socket round at once.
+        if (pCompleted.Completed)
         {
-            SendRoundTime((int)(pCompleted.CompletionTime * 1000));
-            base.Return();
+            SendCompletion((int)(pCompleted.CompletionTime * 1000), false);
+            if (isSocketMatch)
+                base.Return();
         }
-        else if (pCompleted.Completed)
-            Singleton<MatchComplete>.Instance.Send();   
     }
 
     /// <summary>
-    /// The round's puzzle is hidden first: the reply may move the match on to its next round.
+    /// A ranked match reports its completion; a socket round sends its time, with its puzzle hidden
+    /// first: the reply may move the match on to its next round.
     /// </summary>
-    void SendRoundTime(int timeInMs)
+    void SendCompletion(int timeInMs, bool force)
     {
+        if (!isSocketMatch)
+        {
+            Singleton<MatchComplete>.Instance.Send(force);
+            return;
+        }
         playMatchData.CurrentRound.HideRound();
         NetworkTools.Send(new RoundUpdate(playMatchData.matchId, timeInMs));
     }
@@ -138,10 +144,7 @@ public class MultiplayerPlayMatch : IScreen
 
 		// Sent with force before leaving, so confirming the exit still reports the match; a socket
 		// round gets the forfeit time.
-		if (isSocketMatch)
-			SendRoundTime(1000000);
-		else
-			Singleton<MatchComplete>.Instance.Send(force:true);
+		SendCompletion(1000000, true);
 		base.Return();
 	}
     
@@ -176,10 +179,7 @@ public class MultiplayerPlayMatch : IScreen
         if (!isClosing && playMatchData.CurrentRound.RoundPuzzle.CurrentTime >= MaxCompletionTime)
         {
             isClosing = true;
-            if (isSocketMatch)
-                SendRoundTime((int)(playMatchData.CurrentRound.RoundPuzzle.CurrentTime * 1000));
-            else
-                Singleton<MatchComplete>.Instance.Send();
+            SendCompletion((int)(playMatchData.CurrentRound.RoundPuzzle.CurrentTime * 1000), false);
             MovementHandler.SetMovement(false);
             base.Return();
         }
