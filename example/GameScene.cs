@@ -269,9 +269,7 @@ public static class GameScene
 		handler.AllStageLevelsCompleteAchievement = new List<SinglePlayerLevelCompletion.TotalStageLevelCompletion>();
 		for (int stage = 0; stage < 3; stage++)
 		{
-			var stageAchievement = Achievement(new SinglePlayerLevelCompletion.TotalStageLevelCompletion(), "Stage" + (stage + 1));
-			stageAchievement.stage = stage;
-			handler.AllStageLevelsCompleteAchievement.Add(stageAchievement);
+			handler.AllStageLevelsCompleteAchievement.Add(Achievement(new SinglePlayerLevelCompletion.TotalStageLevelCompletion(), "Stage" + (stage + 1)));
 		}
 		levelList.SinglePlayerAchievements = handler;
 

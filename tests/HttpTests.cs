@@ -241,6 +241,8 @@ public class HttpTests
             {
                 HttpListenerContext context = listener.GetContext();
                 asked.Add(Uri.UnescapeDataString(context.Request.RawUrl));
+                if (context.Request.Url.AbsolutePath == "/fail")
+                    context.Response.StatusCode = 500;
                 byte[] body = System.Text.Encoding.UTF8.GetBytes(asked.Count == 1 ? "lock" : "answer" + asked.Count);
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
@@ -264,6 +266,11 @@ public class HttpTests
         HttpRequest.Instance.Send("/x", "GET", null, "{}");
         Until(host, () => calls.Count == 4);
         Assert.Equal("late answer3", calls[3]);
+
+        // A failed request still answers its callback, with an empty packet.
+        HttpRequest.Instance.Send("/fail", "GET", delegate(string data) { calls.Add("failed " + data); }, "{}");
+        Until(host, () => calls.Count == 5);
+        Assert.Equal("failed {}", calls[4]);
     }
 
     static int FreePort()

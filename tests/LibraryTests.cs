@@ -137,6 +137,18 @@ public class LibraryTests
         Assert.Equal(-60f, second.anchoredPosition.y - first.anchoredPosition.y, 3);
         Assert.NotEqual(first.anchoredPosition.x, second.anchoredPosition.x);
         Assert.True(Get<PulseButtonAnimation>("Button Level: 0").IsPulsing);
+        // Synchronized buttons take the master's scale; one that stops goes back to its own.
+        PulseButtonAnimation master = Get<PulseButtonAnimation>("Button Level: 0"), follower = Get<PulseButtonAnimation>("Button Level: 1");
+        master.Synchronized = follower.Synchronized = true;
+        host.Execute("wait 0.4");
+        follower.Pulse(true);
+        host.Execute("wait 0.1");
+        Assert.Equal(master.transform.localScale.x, Scale("Button Level: 1"));
+        Assert.True(Scale("Button Level: 1") > 1f);
+        follower.Pulse(false);
+        host.Execute("wait 0.1");
+        Assert.Equal(1f, Scale("Button Level: 1"));
+        master.Synchronized = false;
         Assert.Contains("[Button Level: 11]", host.Execute("screen"));
         Get<RectTransform>("LevelList/Content").anchoredPosition = new Vector2(0f, 5000f);
         Assert.DoesNotContain("[Button Level: 0]", TestGame.Run(host, "wait 0.1", "screen"));
@@ -148,6 +160,9 @@ public class LibraryTests
         List<float> sizes = Track(3f, () => Camera.main.orthographicSize);
         Assert.Contains(sizes, z => z > size * 1.05f);
         Assert.Equal(size, sizes[sizes.Count - 1], 3);
+        // Zoomed in already, a further zoom-in leaves the camera as it is.
+        CamControl.ZoomAnimation(true, 0f);
+        Assert.All(Track(1f, () => Camera.main.orthographicSize), z => Assert.Equal(size, z, 3));
     }
 
     [Fact]

@@ -491,6 +491,10 @@ public class SocketTests
 		listener.Disconnected(true, "gone");
 		listener.Disconnected(true, "gone");
 		Assert.Equal(new[] { Client.State.Online, Client.State.Offline }, states);
+
+		// A pause before any login has nothing to log out of.
+		EngineHost.Pause(true);
+		Assert.DoesNotContain(EngineHost.LogLines, line => line.Contains("NullReferenceException"));
 	}
 
 	#endregion

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -219,6 +220,16 @@ public class SoloTests
         Bounds view = MovementHandler.CameraBounds, box = mover.TileModel.GetComponent<Renderer>().bounds;
         Assert.True(box.min.x >= view.min.x && box.max.x <= view.max.x && box.min.z >= view.min.z && box.max.z <= view.max.z);
         Assert.True(ShowsRecord(tile));
+
+        // The touched tile draws above the others, each tile two queues above the one below it.
+        List<int> queues = new List<int>();
+        foreach (Tile t in Tile.Tiles)
+            if (t != null)
+                queues.Add(t.GetComponentInChildren<Renderer>(true).material.renderQueue);
+        queues.Sort();
+        Assert.Equal(mover.GetComponentInChildren<Renderer>().material.renderQueue, queues[queues.Count - 1]);
+        Assert.Equal(queues[0] + 2 * (queues.Count - 1), queues[queues.Count - 1]);
+        Assert.True(queues[queues.Count - 1] <= 5000);
     }
 
     // A cell of the tile that no other tile covers, where a press takes hold of it.
@@ -381,6 +392,11 @@ public class SoloTests
             ids.Sort();
             Assert.Equal(expected, ids);
         }
+
+        // The most compact complete card is kept: tiles 2, 5 and 7 fit bounds of 15 cells (the
+        // largest complete card found has 25); tiles that cannot fit give none.
+        Assert.Equal(15, CardNode.GetBestBoundCard(8, 7, new List<CardTile> { new CardTile(2, 0, 0, 0), new CardTile(5, 0, 0, 0), new CardTile(7, 1, 0, 0) }).CardBounds.Area);
+        Assert.Null(CardNode.GetBestBoundCard(1, 1, new List<CardTile> { new CardTile(2, 0, 0, 0), new CardTile(5, 0, 0, 0) }));
     }
 
     [Fact]
@@ -404,6 +420,11 @@ public class SoloTests
         Assert.Equal(new IntVector2(1, 2), new IntVector2(3, 3) - new IntVector2(2, 1));
         Assert.Equal(new IntVector2(5, 4), new IntVector2(3, 3) + new IntVector2(2, 1));
         Assert.False(IntVector2.None.Equals((object)default(IntVector2)));
+        // An outline matches itself from whichever corner its points start; another shape does not.
+        List<IntVector2> shape = new List<IntVector2> { new IntVector2(0, 0), new IntVector2(2, 0), new IntVector2(2, 1), new IntVector2(1, 1), new IntVector2(1, 3), new IntVector2(0, 3) };
+        for (int start = 0; start < shape.Count; start++)
+            Assert.True(IntVector2.CompareShapes(shape, shape.GetRange(start, shape.Count - start).Concat(shape.GetRange(0, start)).ToList()));
+        Assert.False(IntVector2.CompareShapes(shape, new List<IntVector2> { new IntVector2(0, 0), new IntVector2(3, 0), new IntVector2(3, 1), new IntVector2(1, 1), new IntVector2(1, 2), new IntVector2(0, 2) }));
 
         // A tile's bounds run from its place over its layout's size; bounds may meet where cells do not.
         CardTile bar = new CardTile(1, 0, 2, 3);

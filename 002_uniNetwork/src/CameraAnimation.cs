@@ -54,8 +54,8 @@ public class CameraAnimation : MonoBehaviour
         if (CurrentZoomState == ZoomState.ZoomedIn)
             return;
 
-        // While zooming in, the state reads ZoomedOut, and when done it becomes Undef; ZoomedIn is
-        // held only while zooming out.
+        // While zooming in, the state reads ZoomedOut, and when done it becomes ZoomedIn; while
+        // zooming out it reads ZoomedIn.
         CurrentZoomState = ZoomState.ZoomedOut;
         start = ZoomOutVal;
         end = ZoomInVal;
@@ -93,7 +93,7 @@ public class CameraAnimation : MonoBehaviour
         }
 
         if (CurrentZoomState == ZoomState.ZoomedOut)
-            CurrentZoomState = ZoomState.Undef;
+            CurrentZoomState = ZoomState.ZoomedIn;
         else if (CurrentZoomState == ZoomState.ZoomedIn)
             CurrentZoomState = ZoomState.ZoomedOut;
 

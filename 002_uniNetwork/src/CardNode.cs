@@ -180,16 +180,15 @@ public class CardNode {
             if(toRet == closed)
                 continue;
 
-            // The comparison keeps the card with the larger area.
-            if (toRet.CardBounds.Area < closed.CardBounds.Area) {
+            // The comparison keeps the card with the smaller area.
+            if (toRet.CardBounds.Area > closed.CardBounds.Area) {
                 toRet = closed;
             }
         }
 
         seconds = Time.realtimeSinceStartup - seconds;
-        // Assumes at least one complete card was found; with none toRet stays null and this line
-        // throws.
-        Debug.Log(string.Format("Generated compact card pool with {0} cards, smallest area {1} in  {2} ms time", nBoundCards.Count,toRet.CardBounds.Area,seconds*1000));
+        // With no complete card toRet stays null, which the caller checks.
+        Debug.Log(string.Format("Generated compact card pool with {0} cards, smallest area {1} in  {2} ms time", nBoundCards.Count,toRet != null ? toRet.CardBounds.Area : 0,seconds*1000));
         return toRet;
     }
 

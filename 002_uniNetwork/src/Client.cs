@@ -139,11 +139,13 @@ public class Client : MonoBehaviour, SimpleClientListener
     }
 
     /// <summary>
-    /// Pausing always logs out and marks the connection as lost, so the reconnect path above runs
-    /// on resume.
+    /// Once Login has been called, pausing logs out and marks the connection as lost, so the
+    /// reconnect path above runs on resume.
     /// </summary>
     void OnApplicationPause(bool lost)
     {
+        if (this.client == null)
+            return;
         this.accCheckTime = 0.0f;
         this.client.Logout(true);
         this.lostConnection = true;

@@ -220,9 +220,9 @@ public class HttpRequest : Singleton<HttpRequest>
 
 	private void OnFinishWebRequest(IAsyncResult result)
 	{
+		HttpRequestContext context = result.AsyncState as HttpRequestContext;
 		try 
 		{
-			HttpRequestContext context = result.AsyncState as HttpRequestContext;
 			HttpWebResponse response = context.request.EndGetResponse(result) as HttpWebResponse;
 			Stream responseStream = response.GetResponseStream();
 			
@@ -264,6 +264,13 @@ public class HttpRequest : Singleton<HttpRequest>
 		catch (Exception e)
 		{
 			Debug.LogException(e);
+			// A failed request still answers its callbacks, with an empty packet, which they take
+			// as unsuccessful.
+			context.responseData = "{}";
+			lock (responseDataQueue)
+			{
+				responseDataQueue.Enqueue(context);
+			}
 		}
 	}
 }

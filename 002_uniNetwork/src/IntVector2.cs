@@ -135,12 +135,12 @@ public struct IntVector2 : IEquatable<IntVector2> {
                 matchCount++;
             } else {
                 matchCount = 0;
-                // Setting i1 to 0 followed by the loop's increment restarts from index 1, not 0.
-                i1 = 0;
+                // Set to -1 so that the loop's increment restarts the comparison from index 0.
+                i1 = -1;
                 offset++;
             }
 
-            if (offset >= s1.Count - 1) {
+            if (offset >= s1.Count) {
                 break;
             }
         }

@@ -51,13 +51,22 @@ public class LevelEditorManager : MonoBehaviour
 
         XmlSerializer serializer = new XmlSerializer(typeof (List<EditorGameLevel.XMLEditorGameLevel>));
         FileStream fileStream = new FileStream(fPath, FileMode.Open);
-        List<EditorGameLevel.XMLEditorGameLevel> exLevels =
-            serializer.Deserialize(fileStream) as List<EditorGameLevel.XMLEditorGameLevel>;
+        List<EditorGameLevel.XMLEditorGameLevel> exLevels;
+        try
+        {
+            exLevels = serializer.Deserialize(fileStream) as List<EditorGameLevel.XMLEditorGameLevel>;
+        }
+        finally
+        {
+            fileStream.Close();
+        }
         SoloPlayPuzzle soloPlayPuz = null;
         foreach (EditorGameLevel.XMLEditorGameLevel gLevel in exLevels)
         {
             // GameCardId is used as a direct index. A level still holding -1, meaning no puzzle,
-            // throws here.
+            // is left out.
+            if (gLevel.GameCardId < 0)
+                continue;
             CardDatabase.TileList tlist = tileLists[gLevel.GameCardId];
             soloPlayPuz = new SoloPlayPuzzle(tlist, gLevel.CanRotate, gLevel.CanFlip, gLevel.Stage3TimeThreshold,
                 gLevel.Stage2TimeThreshold, gLevel.MaxCompletionTime, gLevel.GemRewarded-1);
@@ -123,9 +132,14 @@ public class LevelEditorManager : MonoBehaviour
 
         XmlSerializer serializer = new XmlSerializer(typeof(List<EditorGameLevel.XMLEditorGameLevel>));
         FileStream fileStream = new FileStream(filePath, FileMode.Open);
-        // If deserialization throws, the close at the end of this method never runs and the file
-        // stays open.
-        eLevels = serializer.Deserialize(fileStream) as List<EditorGameLevel.XMLEditorGameLevel>;
+        try
+        {
+            eLevels = serializer.Deserialize(fileStream) as List<EditorGameLevel.XMLEditorGameLevel>;
+        }
+        finally
+        {
+            fileStream.Close();
+        }
 
         // Destroy is deferred, so the old rows are still children while the new rows are appended.
         // They are gone only after this frame.
@@ -139,7 +153,6 @@ public class LevelEditorManager : MonoBehaviour
             // An index of -1 appends, so the file order becomes the row order.
             InsertNew(xmlLevel, -1);
         }
-        fileStream.Close();
     }
 
     public void SaveConfigToFile()

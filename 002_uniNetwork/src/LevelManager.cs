@@ -66,8 +66,11 @@ public class LevelManager : IScreen {
 	//on level-manager show -> center the button list
 	void OnShow() {
 		
+		// In build mode the buttons are built on the first show only.
 		if (BuildPuzzleList) {
-			BuildSoloPlayPuzzleList();
+			if (!isInit)
+				BuildSoloPlayPuzzleList();
+			isInit = true;
 			return;
 		}
 		CanvasHeight = MainCanvas.rect.height;

@@ -135,6 +135,8 @@ public class PulseButtonAnimation : MonoBehaviour
                 }
             }
         }
+        // A follower stops with the master's scale, so the start scale is set back here.
+        transform.localScale = new Vector3(pulseStart, pulseStart, pulseStart);
         if (MasterSync == this)
         {
             MasterSync = null;

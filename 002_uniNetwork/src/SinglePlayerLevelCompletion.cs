@@ -70,6 +70,7 @@ public class SinglePlayerLevelCompletion : AchievementManager.AchievementHandler
 		public override void InitAchievement(int stage) {
 			
 			AID = AchievementManager.AchievementID.SP_LevelsStageComplete;
+			this.stage = stage;
 			// Each stage gets its own save key, the ID name with the stage index appended.
 			SaveID = AID.ToString() + stage.ToString();
 			base.InitAchievement(stage);

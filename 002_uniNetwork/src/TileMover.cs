@@ -96,9 +96,9 @@ public class TileMover : MonoBehaviour
 		if(Shadow != null)
 			shadowMat = Shadow.GetComponentInChildren<SpriteRenderer>().material;
 		
-		SetRenderOrder(myMat.renderQueue);
-		// The next tile's order starts one past this material's queue.
+		// The tiles' orders start one past the material's own queue.
 		rOrder = myMat.renderQueue + 1;
+		SetRenderOrder(mRenderOrderedTiles.Count - 1);
 		OnValidate();
 		GetComponentInChildren<Collider>().enabled = false;
 
@@ -166,9 +166,9 @@ public class TileMover : MonoBehaviour
 
 	public void SetRenderOrder(int rDepth)
 	{
-		// Doubled so the shadow can take the odd queue value just below its tile; with rOrder 3001
-		// and depth 2 the tile gets 6006 and the shadow 6005.
-		myMat.renderQueue = (rOrder + rDepth) * 2;
+		// The depth is doubled so the shadow can take the queue value just below its tile; with
+		// rOrder 3001 and depth 2 the tile gets 3005 and the shadow 3004.
+		myMat.renderQueue = rOrder + rDepth * 2;
 		if(Shadow != null)
 			shadowMat.renderQueue = myMat.renderQueue - 1;
 		RenderQueuePosition = rDepth;
@@ -460,6 +460,11 @@ public class TileMover : MonoBehaviour
 			currentFacing = 0;
 			facingEaser.Start(180f, 0f, FlipTime);
 		}
+	}
+
+	void OnDestroy()
+	{
+		mRenderOrderedTiles.Remove(this);
 	}
 
 	void OnDisable()

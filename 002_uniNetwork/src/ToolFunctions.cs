@@ -54,8 +54,9 @@ public  class ToolFunctions
     public static T FindParentComponent<T>(Transform transform) where T : Component
     {
         var component = transform.GetComponent<T>();
-        // Casting to object compares the raw reference instead of Unity's overloaded equality.
-        if (null == (object) component && transform.parent != null)
+        // Unity's overloaded equality, so the editor's placeholder for a missing component counts
+        // as null too.
+        if (component == null && transform.parent != null)
         {
             component = FindParentComponent<T>(transform.parent);
         }

@@ -341,7 +341,7 @@ namespace uniNetwork
         }
 
         #endregion
-        public static bool useLocalHost = true;
+        public static bool useLocalHost = false;
 
     }
 }
