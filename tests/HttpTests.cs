@@ -257,10 +257,10 @@ public class HttpTests
         HttpRequest.Instance.AddResponseHandler("/x", late, 1);
         HttpRequest.Instance.AddResponseHandler("/x", early, 5);
         HttpRequest.Instance.AddResponseHandler("/x", early, 0);
-        HttpRequest.Instance.Send("/x", "GET", delegate(string data) { calls.Add("own " + data); }, "{\"a\":1}");
+        HttpRequest.Instance.Send("/x", "GET", delegate(string data) { calls.Add("own " + data); }, "{\"a\":\"1 & 2+3#4\"}");
         Until(host, () => calls.Count == 3);
         Assert.Equal(new[] { "own answer2", "early answer2", "late answer2" }, calls);
-        Assert.Equal(new[] { "/x?packet={\"a\":1}", "/x?packet={\"a\":1}{}" }, asked);
+        Assert.Equal(new[] { "/x?packet={\"a\":\"1 & 2+3#4\"}", "/x?packet={\"a\":\"1 & 2+3#4\"}" }, asked);
 
         HttpRequest.Instance.RemoveResponseHandler("/x", early);
         HttpRequest.Instance.Send("/x", "GET", null, "{}");

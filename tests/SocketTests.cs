@@ -329,7 +329,7 @@ public class SocketTests
 	}
 
 	[Fact]
-	public void TheHandlerReadsEachLayoutAndKeepsTheLastCommandOfAMessage()
+	public void TheHandlerReadsEachLayoutAndEachCommandOfAMessage()
 	{
 		EngineHost.Reset();
 		Assert.Equal(new[] {
@@ -348,8 +348,8 @@ public class SocketTests
 				Bytes((byte)8, 1)));
 
 		// Several commands in one message: parsed back to back (the removed form has no counts),
-		// and only the last one is processed. An unknown type is logged and skipped.
-		Assert.Equal(new[] { "response HasMatchWithOpponent" }, Received(Bytes((byte)6, 5, "bob", 2, 4, 4, (byte)8, 2)));
+		// and each one processed. An unknown type is logged.
+		Assert.Equal(new[] { "player 5 bob 2 4", "friend 5 Removed 0 0", "response HasMatchWithOpponent" }, Received(Bytes((byte)6, 5, "bob", 2, 4, 4, (byte)8, 2)));
 		Assert.Empty(Received(Bytes((byte)99)));
 		Assert.Contains("Warning: No registered command instance for type = 99", EngineHost.LogLines);
 	}
@@ -394,6 +394,8 @@ public class SocketTests
 		EngineHost.Frame(EngineHost.FrameTime);
 		Assert.True(row == null);
 		Assert.Equal(1, games.friendGamesParent.childCount);
+		// A round of the gone match changes nothing.
+		callbacks.OnRoundUpdate(7, new PuzzleListEditor.XMLPuzzleData.XMLTiles[0]);
 	}
 
 	[Fact]

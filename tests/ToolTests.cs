@@ -124,6 +124,18 @@ public class ToolTests : IDisposable
         int exported = xml.Split("<XMLPuzzleData>").Length - 1;
         Assert.Equal(kept.FindAll(p => editor.GetPuzzleData(p).tPositions.Length >= 4).Count, exported);
         Assert.True(exported > 0);
+        // Without a kept list the file stays as it was.
+        File.Delete(data + "/CData.txt");
+        host.Execute("key E");
+        Assert.Equal(xml, File.ReadAllText(data + "/XML_MP_CARDS.txt"));
+
+        // The export of every puzzle replaces a longer file wholly.
+        string all = data + "/all.txt";
+        editor.ExportXML(all);
+        string first = File.ReadAllText(all);
+        File.AppendAllText(all, "<!-- an older, longer file -->");
+        editor.ExportXML(all);
+        Assert.Equal(first, File.ReadAllText(all));
     }
 
     [Fact]
@@ -155,8 +167,11 @@ public class ToolTests : IDisposable
         // Watching the row shows its card (5 cells wide) with its tiles beside it.
         Assert.Contains("|..... ", TestGame.Run(host, "click Tiles3", "click WatchPuzzle#1", "wait 1", "screen"));
 
-        // A row appended at the end, then it and the last level deleted.
+        // A row appended at the end, saved (the game leaves out a level with no puzzle), then it and
+        // the last level deleted.
         Assert.EndsWith("(Background red)", TestGame.Run(host, "click Append", "screen").Split("Index: \"lvl: 13\"")[0].TrimEnd());
+        host.Execute("click SaveLevels");
+        Assert.Equal(13, LevelEditorManager.LoadSinglePlayerLevelsFromFile(data + "/PData", CardDatabase.LoadRawData(data + "/GCARDS")).Count);
         TestGame.Run(host, "click Delete#13", "click Delete#12");
         Assert.Equal(12, levels.LevelContainer.childCount);
         host.Execute("click SaveLevels");
@@ -347,5 +362,11 @@ public class ToolTests : IDisposable
         levels.EditorPuzzleManager.ViewPuzzle(1, 0);
         levels.AddCurrentPuzzleToGameLevel(copy);
         Assert.Equal(1, copy.exportableData.GameCardId);
+
+        // A mark on the viewed puzzle is saved.
+        Assert.Contains(PuzzleListEditor.LoadConfigFromFile(), p => p.GCardId == 1 && p.GCardTListId == 0);
+        levels.EditorPuzzleManager.SetExportCurrentViewCard(false);
+        levels.EditorPuzzleManager.SaveConfigToFile();
+        Assert.DoesNotContain(PuzzleListEditor.LoadConfigFromFile(), p => p.GCardId == 1 && p.GCardTListId == 0);
     }
 }

@@ -231,8 +231,7 @@ public class CamControl : MonoBehaviour {
 
     //! Replace one of the positions for new states
     public static void OverwriteSavedState(CamState _state, CameraTarget _target) {
-        // Writes into the slot of the current state.
-        instance.savedPositions[(int)state].Set(_target);
+        instance.savedPositions[(int)_state].Set(_target);
     }
 
     // Internal variables

@@ -227,6 +227,8 @@ public class Client : MonoBehaviour, SimpleClientListener
     {
         SetState(State.Failed);
         loggedIn = false;
+        // Tried again only when the network comes back, not at once.
+        lostConnection = this.currNetworkState == UnityEngine.NetworkReachability.NotReachable;
 
         Debug.LogWarning("Client: login failed, " + reason);
     }

@@ -199,6 +199,7 @@ public class EditorGameLevel : MonoBehaviour
             exportableData.GameCardId = -1;
             exportableData.GameCardSolutionId = -1;
             Background.color = Color.red;
+            PuzzleID.text = string.Empty;
             return;
         }
 

@@ -34,9 +34,13 @@ public abstract class Filter : MonoBehaviour
 	// Use this for initialization
 	protected virtual void Awake()
 	{
-        // Nothing ever removes entries, so destroyed filters stay in the list until the domain
-        // reloads.
+        // OnDestroy removes the entry again.
         Filters.Add(this);
+	}
+
+	protected virtual void OnDestroy()
+	{
+		Filters.Remove(this);
 	}
 
 }

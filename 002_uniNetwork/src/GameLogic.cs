@@ -41,10 +41,10 @@ public class GameLogic : MonoBehaviour {
 		actCardGrid = newCard.GetComponent<CardGrid>();
 
 		actRect = card;
-		// The offset centres the grid on the prefab origin; for example a 4-wide card gives 1.5 +
-		// x, so the squares sit at -1.5 up to 1.5.
-		cardOffset.x = (card.Length-1) * 0.5f + newCard.transform.position.x;
-		cardOffset.y = (card[0].Length-1) * 0.5f + newCard.transform.position.z;
+		// The offset centres the grid on the prefab origin; for example a 4-wide card gives 1.5 -
+		// x, so the squares sit at x - 1.5 up to x + 1.5.
+		cardOffset.x = (card.Length-1) * 0.5f - newCard.transform.position.x;
+		cardOffset.y = (card[0].Length-1) * 0.5f - newCard.transform.position.z;
 		
 		//fill the card for fun!
 		for (int x = 0; x < card.Length; x++) {

@@ -174,7 +174,7 @@ public class HttpRequest : Singleton<HttpRequest>
 	
 	
 	/// <summary>
-	/// The JSON goes into the query string unescaped. An empty payload appends "{}" instead of a
+	/// The JSON goes into the query string escaped. An empty payload appends "{}" instead of a
 	/// packet parameter.
 	/// </summary>
 	public void Send(string uri, string method, ResponseCallback callback, string jsonData)
@@ -198,7 +198,9 @@ public class HttpRequest : Singleton<HttpRequest>
 			request.Method = method;
 			request.Proxy = null;
 			request.Timeout = ms_timeout;
-			request.BeginGetResponse(new AsyncCallback(OnFinishWebRequest), new HttpRequestContext(request, responseCallback));
+			IAsyncResult result = request.BeginGetResponse(new AsyncCallback(OnFinishWebRequest), new HttpRequestContext(request, responseCallback));
+			// Timeout does not apply to an asynchronous request, so it is aborted when the time is up.
+			ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, delegate(object state, bool timedOut) { if (timedOut) request.Abort(); }, null, ms_timeout, true);
 			
 			Debug.Log("BeginGetResponse: " + hostURL + uri);
             
@@ -213,7 +215,7 @@ public class HttpRequest : Singleton<HttpRequest>
 	private string PacketArrayToPacketString(string jsonData)
 	{
 		if (null != jsonData && jsonData.Length > 0) {
-			return string.Format("?packet={0}", jsonData);
+			return string.Format("?packet={0}", Uri.EscapeDataString(jsonData));
 		}
 		return "{}";
 	}
@@ -221,9 +223,10 @@ public class HttpRequest : Singleton<HttpRequest>
 	private void OnFinishWebRequest(IAsyncResult result)
 	{
 		HttpRequestContext context = result.AsyncState as HttpRequestContext;
+		HttpWebResponse response = null;
 		try 
 		{
-			HttpWebResponse response = context.request.EndGetResponse(result) as HttpWebResponse;
+			response = context.request.EndGetResponse(result) as HttpWebResponse;
 			Stream responseStream = response.GetResponseStream();
 			
 			// Responses are limited to 1,000,000 bytes. At that limit Read is asked for zero
@@ -245,13 +248,13 @@ public class HttpRequest : Singleton<HttpRequest>
 			response.Close();
 			
 			// A body of "lock" means the server is busy, so the same request is sent again with no
-			// delay or retry limit. The existing query string is kept and "{}" is appended to it.
+			// delay or retry limit, its query string as it was.
 			if ( data.Equals("lock") )
 			{
-				string retryUrl = ((Uri)context.request.RequestUri).ToString();
+				string retryUrl = ((Uri)context.request.RequestUri).OriginalString;
 				// This assumes the request URI still starts with hostURL exactly as configured.
 				retryUrl = retryUrl.Substring(this.hostURL.Length);
-				Send(retryUrl, context.request.Method, context.responseCallback, string.Empty);
+				_Send(retryUrl, context.request.Method, context.responseCallback);
 				return;
 			}
 			context.responseData = data;
@@ -263,6 +266,8 @@ public class HttpRequest : Singleton<HttpRequest>
 		}
 		catch (Exception e)
 		{
+			if (response != null)
+				response.Close();
 			Debug.LogException(e);
 			// A failed request still answers its callbacks, with an empty packet, which they take
 			// as unsuccessful.

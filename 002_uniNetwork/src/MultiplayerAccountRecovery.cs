@@ -56,11 +56,14 @@ public class MultiplayerAccountRecovery : IScreen {
         if (lastOpResult == OperationResult.ID.CreateAccount_Success || lastOpResult == OperationResult.ID.CreateAccount_Recovered 
             || lastOpResult == OperationResult.ID.Login_Credentials)
         {
-            // Login starts only after the disconnect above. The inputs are unlocked below even
-            // while WaitLogin is still running.
+            // Login starts only after the disconnect above. WaitLogin unlocks the inputs when it
+            // ends.
             bool tryLogin = NetworkTools.Login();
             if(tryLogin)
+            {
                 StartCoroutine(WaitLogin());
+                yield break;
+            }
         }
         else if (lastOpResult != OperationResult.ID.None)
         {

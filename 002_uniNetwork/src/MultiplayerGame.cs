@@ -305,7 +305,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
         if (ForceClean)
         {
             activeFriendMatches.Clear();
-            foreach (Transform t in rankedGamesParent)
+            foreach (Transform t in friendGamesParent)
             {
                 Destroy(t.gameObject);
             }
@@ -544,10 +544,11 @@ public class MultiplayerGame : IScreen, IMultiplayer
 
     void IMultiplayer.OnRoundUpdate(int matchId, PuzzleListEditor.XMLPuzzleData.XMLTiles[] tiles)
     {
-        // FindMatchData returns null for an unknown id, and the call below then throws.
+        // FindMatchData returns null for an unknown id, whose round is left out.
         var data = FindMatchData(matchId);
 
-        data.SetCurrentRoundPuzzle(tiles);
+        if (data != null)
+            data.SetCurrentRoundPuzzle(tiles);
     }
 
     void IMultiplayer.OnFriendListReceived(IList<int> friendIds)
@@ -714,12 +715,15 @@ public class MultiplayerGame : IScreen, IMultiplayer
             return;
         }
 
-        // Rows marked DestroyOnRefresh are left in place here; all other rows are destroyed.
+        // Rows marked DestroyOnRefresh are left in place here; all other rows are destroyed, and
+        // their match leaves the lists.
         if (MultiplayerGameToDelete.ManageMode == MultiplayerGameStatus.ListManageMode.DestroyOnRefresh)
         {
         }
         else
         {
+            activeFriendMatches.Remove(MultiplayerGameToDelete.GameMatchData);
+            activeRankedMatches.Remove(MultiplayerGameToDelete.GameMatchData);
             Destroy(MultiplayerGameToDelete.gameObject);
         }
     }

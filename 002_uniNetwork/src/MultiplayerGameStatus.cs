@@ -101,15 +101,15 @@ public class MultiplayerGameStatus : MonoBehaviour {
 		UserIcon = ImageMgr.ProfileImage;
 		MyNameText.text = Singleton<UserController>.Instance.UserName;
 		MyTimeText.text = MatchListItem.myTime.ToString("N2");
-		// A time formatted as "0.00" is taken as not played and shown as X instead of a number.
-		if("0.00" == MyTimeText.text) {MyTimeText.text = "X";}
+		// A time formatted as zero is taken as not played and shown as X instead of a number.
+		if(0f.ToString("N2") == MyTimeText.text) {MyTimeText.text = "X";}
 		// The opponent image ID indexes ProfileSprites directly, so it must be within range of
 		// that list.
 		OpponentIcon.sprite = ImageMgr.ProfileSprites[MatchListItem.opponentImageID];
 		OpponentIcon.SetAllDirty();
 		OpponentNameText.text = MatchListItem.opponentName;
 		OpponentTimeText.text = MatchListItem.opponentTime.ToString("N2");
-		if("0.00" == OpponentTimeText.text) {OpponentTimeText.text = "X";}
+		if(0f.ToString("N2") == OpponentTimeText.text) {OpponentTimeText.text = "X";}
 		PulseAnimator.Pulse(false);
 		GetComponent<Button>().interactable = true;
 		MatchLostResultIcon.SetActive(false);
@@ -294,8 +294,9 @@ public class MultiplayerGameStatus : MonoBehaviour {
 			
 			if(MatchID == ThisGame.MatchID) {
 				// DestroyImmediate removes the child at once, so the next child shifts into index
-				// i and is not checked in this pass.
+				// i and is checked next.
 				GameObject.DestroyImmediate(ThisGameStatus.gameObject);
+				i--;
 			}
 		}
 		for(int i = 0; i < MultiplayerGame.Points.Count; i++) {

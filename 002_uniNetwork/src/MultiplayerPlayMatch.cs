@@ -141,6 +141,7 @@ public class MultiplayerPlayMatch : IScreen
 		MovementHandler.SetMovement(true);
 		if(!retVal)
 			return;
+		MovementHandler.SetMovement(false);
 
 		// Sent with force before leaving, so confirming the exit still reports the match; a socket
 		// round gets the forfeit time.

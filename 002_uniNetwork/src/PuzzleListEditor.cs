@@ -158,7 +158,9 @@ public class PuzzleListEditor : MonoBehaviour
     {
         HidePreviousSelection();
 
-        currentViewedPuzzle = new PuzzleData(gId, gListId);
+        // The puzzle's own entry in Cards, so that a mark set on it is saved.
+        EditorPuzzleData info = GetEditorInfo(gId, gListId);
+        currentViewedPuzzle = info != null ? Cards[info.TCount][info.cardIndex] : new PuzzleData(gId, gListId);
         CardDatabase.GameCard currentCard = GameCards[gId];
 
         currentVisualizedTiles = currentCard.GetSolutionByIndex(gListId).tPositions;
@@ -252,10 +254,12 @@ public class PuzzleListEditor : MonoBehaviour
     public void ViewTileCountCards(int TileCount)
     {
         // A tile count that is not in the database yields null, and the next call reports that no
-        // list is selected. The count label then throws on the null.
+        // list is selected. The count label is then left as it is.
         currentActiveList = SelectCardList(TileCount);
 
         SelectCardFromCurrentActiveList(0);
+        if (currentActiveList == null)
+            return;
         currentActiveListCountText.text = string.Format("Card Count:\n {0}", currentActiveList.Count.ToString());
     }
 
@@ -339,6 +343,12 @@ public class PuzzleListEditor : MonoBehaviour
 
     public void SetExportCurrentFilteredSelection(bool val)
     {
+        if (currentActiveList == null)
+        {
+            ShowMessage("No puzzle List selected!");
+            return;
+        }
+
         // Changes only the filtered view, which shares its PuzzleData objects with Cards, so the
         // marks carry over to the save.
         foreach (PuzzleData pData in currentActiveList)
@@ -375,22 +385,31 @@ public class PuzzleListEditor : MonoBehaviour
 
     public void SaveConfigToFile()
     {
+        // Without loaded cards there is nothing to save, and the file is left as it is.
+        if (Cards == null)
+            return;
+
         // Writes one "[cardId,solutionId]" line per kept puzzle, for example "[12,0]". The order
         // follows the dictionary keys.
         StreamWriter writer = File.CreateText(filePath+".txt");
 
-        foreach (int intKey in Cards.Keys)
+        try
         {
-            foreach (PuzzleData pData in Cards[intKey])
+            foreach (int intKey in Cards.Keys)
             {
-                if (!pData.Export)
-                    continue;
-                writer.WriteLine(string.Format("[{0},{1}]", pData.GCardId, pData.GCardTListId));
+                foreach (PuzzleData pData in Cards[intKey])
+                {
+                    if (!pData.Export)
+                        continue;
+                    writer.WriteLine(string.Format("[{0},{1}]", pData.GCardId, pData.GCardTListId));
+                }
+
             }
-
         }
-
-        writer.Close();
+        finally
+        {
+            writer.Close();
+        }
         ShowMessage(string.Format("Saved info in:\n{0}",filePath));
     }
 
@@ -410,6 +429,7 @@ public class PuzzleListEditor : MonoBehaviour
         List<PuzzleData> pData = new List<PuzzleData>();
 
         string puzzleFileText = reader.ReadToEnd();
+        reader.Close();
         // Line breaks are stripped and the text is split on "]". "[3,1]\n[5,0]" becomes "[3,1",
         // "[5,0" and a trailing empty piece, which the loop bound skips.
         puzzleFileText = puzzleFileText.Replace("\n", String.Empty);
@@ -440,8 +460,6 @@ public class PuzzleListEditor : MonoBehaviour
             }
             pData.Add(new PuzzleData(cId,cListId));
         }
-
-        reader.Close();
 
         return pData;
 
@@ -527,15 +545,16 @@ public class PuzzleListEditor : MonoBehaviour
     {
 
         XmlSerializer serializer = new XmlSerializer(typeof(List<XMLPuzzleData>));
-        FileStream fileStream = new FileStream(path, FileMode.Create);
         puzzles = new List<XMLPuzzleData>();
         // This list comes from the raw loader and is indexed by GCardId alone. The solution id
         // from the kept list is not used here.
         List<CardDatabase.TileList> GameCards = CardDatabase.LoadRawData(Application.dataPath + "/GCARDS");
 
-        // A missing or malformed kept list is null here and makes the loop throw after the file
-        // was already created.
+        // A missing or malformed kept list is null here, and the file is left as it was.
         var puzzleList = LoadConfigFromFile();
+        if (puzzleList == null)
+            return;
+        FileStream fileStream = new FileStream(path, FileMode.Create);
 
         foreach (var puzdat in puzzleList)
         {
@@ -556,9 +575,8 @@ public class PuzzleListEditor : MonoBehaviour
     public void ExportXML(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(List<XMLPuzzleData>));
-        // OpenOrCreate does not truncate, so a shorter output can leave old bytes at the end of
-        // the file.
-        FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
+        // Create truncates an existing file, so no old bytes are left at its end.
+        FileStream fileStream = new FileStream(path, FileMode.Create);
         puzzles = new List<XMLPuzzleData>();
 
         foreach (CardDatabase.GameCard gcard in GameCards)

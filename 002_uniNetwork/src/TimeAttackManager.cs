@@ -302,7 +302,7 @@ public class TimeAttackManager : IScreen {
 	}
 
 	void LateUpdate() {
-		if (Input.GetKeyDown(KeyCode.Return)) {
+		if (Input.GetKeyDown(KeyCode.Return) && currentPuzzle != null) {
 			currentPuzzle.DebugSetCompleted();
 		}
 

@@ -186,6 +186,7 @@ public class _MultiplayerMenu : IScreen
             }
             else
             {
+                fields[REPASSWORD].Enabled = true;
                 HeaderText.text = LocaManager.GetString(AccCreateLocaId);
                 ProfileImageMgr.gameObject.SetActive(true);
                 isLoginScreen = false;
@@ -300,6 +301,7 @@ public class _MultiplayerMenu : IScreen
     {
         if (waitingForNetwork)
         {
+            StopAllCoroutines();
             uniNetwork.NetworkTools.Disconnect();
             this.SetWaitNetworkMode(false);
             waitingForNetwork = false;

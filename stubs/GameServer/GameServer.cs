@@ -1,8 +1,8 @@
 // Stand-in for the game's HTTP game server (login, matches, rewards, ranks), for running the game's multiplayer screens without it.
 // Usage: GameServer PORT XML_MP_CARDS.txt (port 0 = a free one), or GameServer.Start in-process.
 // Users and matches live in memory, one set per started server.
-// Each packet comes as GET /path?packet=JSON (the shapes of NWSProtocol.cs); the reply is the JSON
-// answer, or "lock" while the same known session (its session cookie) has a request in hand.
+// Each packet comes as GET /path?packet=JSON, escaped (the shapes of NWSProtocol.cs); the reply is the
+// JSON answer, or "lock" while the same known session (its session cookie) has a request in hand.
 // Opponent: every match is against a stand-in who takes 15 + 15 * level seconds; the player wins when
 // faster. A forced completion is a defeat with no time of the player's.
 // The puzzles are drawn with a fixed seed, so a run repeats.
@@ -100,12 +100,10 @@ public class GameServer
         {
             try
             {
-                // The client puts the JSON in the query unescaped; a "lock" retry appends "{}".
+                // The client puts the JSON in the query escaped.
                 string raw = context.Request.RawUrl;
                 int at = raw.IndexOf("packet=");
                 string packet = at < 0 ? "{}" : Uri.UnescapeDataString(raw.Substring(at + 7));
-                while (packet.EndsWith("}{}"))
-                    packet = packet.Substring(0, packet.Length - 2);
                 Req req = JsonSerializer.Deserialize<Req>(packet, json);
                 string path = context.Request.Url.AbsolutePath;
                 lock (sync)

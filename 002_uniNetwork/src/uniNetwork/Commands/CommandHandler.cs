@@ -95,13 +95,16 @@ namespace uniNetwork.Commands
             }
 
             this.isProcessing = false;
-            this.hasMessages = this.commandQueue.Count > 0;
+            lock (CommandHandler.locker)
+            {
+                this.hasMessages = this.commandQueue.Count > 0;
+            }
         }
 
         /// <summary>
-        /// A message can hold several commands back to back, but only the last one parsed is
-        /// returned. Unknown types are logged, and a thrown error returns whatever had been parsed
-        /// so far.
+        /// A message can hold several commands back to back: each one but the last is queued here,
+        /// and the last one is returned. An unknown type is logged and ends the message, and a
+        /// thrown error returns whatever had been parsed so far.
         /// </summary>
         private Base ParseMessage(byte[] message)
         {
@@ -124,6 +127,14 @@ namespace uniNetwork.Commands
                     Type implType;
                     if (Helper.CommandTable.TryGetValue(cmdType, out implType))
                     {
+                        // The command parsed before this one is queued first.
+                        if (command != null)
+                        {
+                            lock (CommandHandler.locker)
+                            {
+                                this.commandQueue.Enqueue(command);
+                            }
+                        }
                         command = (Base)Activator.CreateInstance(implType);
                         if (command != null)
                         {
@@ -136,7 +147,9 @@ namespace uniNetwork.Commands
                     }
                     else
                     {
+                        // Its payload cannot be skipped, so the rest of the message is dropped.
                         Debug.LogWarning("No registered command instance for type = " + cmdType);
+                        break;
                     }
                 }
 
