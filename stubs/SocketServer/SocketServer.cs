@@ -1,6 +1,6 @@
 // Stand-in for the game's socket server (the server side of the Darkstar socket protocol), for running the game's socket multiplayer on this machine.
 // It speaks the framing of stubs/DarkstarSharp/SimpleClient.cs on 127.0.0.1, keeps accounts, friends
-// and friend duels in memory and answers the command layouts of 002_uniNetwork/src/uniNetwork/Commands.
+// and friend duels in memory and answers the command layouts of src/uniNetwork/Commands.
 // A duel has five rounds, each with a puzzle of XML_MP_CARDS.txt drawn when the duel is made; the
 // players take turns, and the lower time takes a round.
 // Usage: SocketServer PORT XML_MP_CARDS.txt   (port 0: a free one). The first line printed is
