@@ -18,7 +18,7 @@ public class CameraTarget : MonoBehaviour {
 	void Start () {
 		// Copies the Camera's settings, then removes it so it renders nothing. Values exist only
 		// after Start; without a Camera, fov stays 0 and OrthographicSize 10.
-		Camera cam = GetComponent<Camera>() as Camera;
+		Camera cam = GetComponent<Camera>();
 		if(cam != null) {
 			fov = cam.fieldOfView;
             isOrthographic = cam.orthographic;

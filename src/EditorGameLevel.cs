@@ -70,8 +70,7 @@ public class EditorGameLevel : MonoBehaviour
 
         RotateToggle.isOn = data.CanRotate;
         FlipToggle.isOn = data.CanFlip;
-        String GRewarded = data.GemRewarded.ToString();
-        GemField.text = GRewarded;
+        GemField.text = data.GemRewarded.ToString();
         MaxTimeField.text = data.MaxCompletionTime.ToString();
         Stage2Field.text = data.Stage2TimeThreshold.ToString();
         Stage3Field.text = data.Stage3TimeThreshold.ToString();

@@ -37,7 +37,7 @@ public class GameLogic : MonoBehaviour {
 		if (instance == null)
 			return;
 		//instantiate the master object
-		GameObject newCard = Instantiate(ovverideCardGrid) as GameObject;
+		GameObject newCard = Instantiate(ovverideCardGrid);
 		actCardGrid = newCard.GetComponent<CardGrid>();
 
 		actRect = card;
@@ -62,7 +62,7 @@ public class GameLogic : MonoBehaviour {
 						id += 2;
 					if (x == 0 || !card [x - 1] [z])
 						id += 4;
-					newCard = Instantiate(instance.cardSquares[id]) as GameObject;
+					newCard = Instantiate(instance.cardSquares[id]);
 					newCard.transform.position = new Vector3(x-cardOffset.x, 0f, z-cardOffset.y);
 					actCardGrid.AddSquare(newCard);
 				}

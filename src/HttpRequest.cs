@@ -56,9 +56,7 @@ public class HttpRequest : Singleton<HttpRequest>
         public int priority;
         public int CompareTo(object b)
         {
-            var r = b as OrderedResponseCallback;
-
-            return priority - (r as OrderedResponseCallback).priority;
+            return priority - (b as OrderedResponseCallback).priority;
         }
     }
 
@@ -243,15 +241,14 @@ public class HttpRequest : Singleton<HttpRequest>
 				}
 			}
 			
-			string data = null;
-			data = System.Text.Encoding.UTF8.GetString(buffer, 0, pos);
+			string data = System.Text.Encoding.UTF8.GetString(buffer, 0, pos);
 			response.Close();
 			
 			// A body of "lock" means the server is busy, so the same request is sent again with no
 			// delay or retry limit, its query string as it was.
 			if ( data.Equals("lock") )
 			{
-				string retryUrl = ((Uri)context.request.RequestUri).OriginalString;
+				string retryUrl = context.request.RequestUri.OriginalString;
 				// This assumes the request URI still starts with hostURL exactly as configured.
 				retryUrl = retryUrl.Substring(this.hostURL.Length);
 				_Send(retryUrl, context.request.Method, context.responseCallback);

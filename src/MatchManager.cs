@@ -100,7 +100,7 @@ public class MatchManager : MonoBehaviour {
         }
 
         if (iWin >= 0) {
-			((MpGemAnimation)PlayerStatusGem.GetComponent<MpGemAnimation>()).StartAnimation(0.25f + iWin * 0.8f);
+			PlayerStatusGem.GetComponent<MpGemAnimation>().StartAnimation(0.25f + iWin * 0.8f);
         }
         
         

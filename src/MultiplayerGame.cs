@@ -620,7 +620,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
     {
         foreach (var entry in activeRankedMatches)
         {
-            var data = entry.Key as MatchData;
+            var data = entry.Key;
             if (data.matchId == matchId)
             {
                 return entry.Key;
@@ -629,7 +629,7 @@ public class MultiplayerGame : IScreen, IMultiplayer
 
         foreach (var entry in activeFriendMatches)
         {
-            var data = entry.Key as MatchData;
+            var data = entry.Key;
             if (data.matchId == matchId)
             {
                 return entry.Key;

@@ -286,8 +286,7 @@ public class MultiplayerGameStatus : MonoBehaviour {
 	/// </summary>
 	private void _UpdateUI(MultiplayerGame MultiplayerGame) {
 		Singleton<PacketDispatcher>.Instance.MultiplayerGame.SetListsInteractable(true);
-		MultiplayerGame UpdateMultiplayerGame = MultiplayerGame; 
-		UpdateMultiplayerGame.UIUpdate();
+		MultiplayerGame.UIUpdate();
 		for(int i = 0; i < ListParent.childCount; i++) {
 			Transform ThisGameStatus = ListParent.GetChild(i);
 			MultiplayerGameStatus ThisGame = ThisGameStatus.GetComponent<MultiplayerGameStatus>();

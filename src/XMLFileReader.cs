@@ -6,17 +6,14 @@ public class XMLFileReader : MonoBehaviour
 	{
 		string text = LoadFile(_fileName);
 
-		XMLNode node = XMLParser.Parse(text);
-
-		return node;
+		return XMLParser.Parse(text);
 	}
 
     public XMLNode GetXMLFromTextAsset(TextAsset _asset)
     {
         // Throws if the asset is null, unlike the file path, which only warns.
         string text = _asset.text;
-        XMLNode node = XMLParser.Parse(text);
-        return node;
+        return XMLParser.Parse(text);
     }
 
 	string LoadFile(string _fileName)
@@ -28,7 +25,6 @@ public class XMLFileReader : MonoBehaviour
 			// Callers receive null on a missing asset; the parser is then handed null text.
 			return null;
 		}
-		string data = txt.text;
-	    return data;
+		return txt.text;
 	}
 }

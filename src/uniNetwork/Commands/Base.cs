@@ -19,10 +19,8 @@ namespace uniNetwork.Commands
         public byte[] Write()
         {
 
-            MemoryStream memoryStream;
-            BinaryWriter binaryWriter;
-            memoryStream = new MemoryStream(16 * 1024);
-            binaryWriter = new BinaryWriter(memoryStream);
+            MemoryStream memoryStream = new MemoryStream(16 * 1024);
+            BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
             Write(binaryWriter);
 
             byte[] message = memoryStream.GetBuffer();

@@ -73,7 +73,7 @@ namespace uniNetwork.Commands
         {
             if (data != null)
             {
-                MessageFilter.WriteInt(binaryWriter, (int)data.Length);
+                MessageFilter.WriteInt(binaryWriter, data.Length);
 
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -84,7 +84,7 @@ namespace uniNetwork.Commands
             {
                 // A null array is written as empty, so it reads back as a zero-length array, not
                 // null.
-                MessageFilter.WriteInt(binaryWriter, (int)0);
+                MessageFilter.WriteInt(binaryWriter, 0);
             }
         }
 
