@@ -76,7 +76,7 @@ public class CamControl : MonoBehaviour {
         state    = CamState.free;
 
         // Create MovePosition arrays for all states
-        for (int i = 0; i < 1; ++i)
+        for (int i = 0; i < (int)CamState.numStates; ++i)
             savedPositions[i] = new MovePosition();
     }
 
@@ -240,6 +240,6 @@ public class CamControl : MonoBehaviour {
     private float         zoomSpeed;
     private MovePosition  zoomStartPos = new MovePosition();
     private MovePosition  zoomTargetPos = new MovePosition();
-    private MovePosition[] savedPositions = new MovePosition[1];
+    private MovePosition[] savedPositions = new MovePosition[(int)CamState.numStates];
 
 }

@@ -108,7 +108,7 @@ public class Client : MonoBehaviour, SimpleClientListener
             Debug.Log("Recover connection");
             this.lostConnection = false;
             // This reuses the stored authentication from the earlier Login call.
-            this.client.login(this.serverAddress, 62964);
+            this.client.login(this.serverAddress, uniNetwork.Config.PORT);
         }
 
         if (!loggedIn)
@@ -142,7 +142,7 @@ public class Client : MonoBehaviour, SimpleClientListener
     /// Once Login has been called, pausing logs out and marks the connection as lost, so the
     /// reconnect path above runs on resume.
     /// </summary>
-    void OnApplicationPause(bool lost)
+    void OnApplicationPause(bool paused)
     {
         if (this.client == null)
             return;
@@ -185,9 +185,9 @@ public class Client : MonoBehaviour, SimpleClientListener
         Debug.Log(name);
 
         SetState(State.Connecting);
-        Debug.Log("Client: login to " + serverAddress + ":" + 62964);
+        Debug.Log("Client: login to " + serverAddress + ":" + uniNetwork.Config.PORT);
         client = new SimpleClient(this);
-        client.login(serverAddress, 62964);
+        client.login(serverAddress, uniNetwork.Config.PORT);
     }
 
     /// <summary>
