@@ -49,10 +49,10 @@ public class CardTreeGenerator : MonoBehaviour {
     }
 
     /// <summary>
-    /// gCard counts solutions across all loaded cards in order, not card indices; a value past the
+    /// solutionIndex counts solutions across all loaded cards in order, not card indices; a value past the
     /// end shows nothing.
     /// </summary>
-    private void DebugViewCard(int gCard, bool enable) {        
+    private void DebugViewCard(int solutionIndex, bool enable) {        
         if (!enable) {
             foreach (Tile t in Tile.Tiles) {
                 t.gameObject.SetActive(false);
@@ -65,7 +65,7 @@ public class CardTreeGenerator : MonoBehaviour {
             CardDatabase.GameCard card = internal_GameCards[i];
 
             foreach (KeyValuePair<int, CardDatabase.TileList> g in card.pSolutions) {
-                if (counter == gCard) {
+                if (counter == solutionIndex) {
                     for (int u = 0; u < g.Value.tPositions.Length; u++) {
                         CardTile r = g.Value.tPositions[u];
                         // TileMover is disabled so it does not move tiles away from the positions

@@ -220,17 +220,17 @@ public class LevelManager : IScreen {
 	
 	public void BuildSoloPlayPuzzleList() {
 		
-		List<CardDatabase.TileList> tw = CardDatabase.LoadRawData(Application.dataPath + "/GCARDS");
+		List<CardDatabase.TileList> tileLists = CardDatabase.LoadRawData(Application.dataPath + "/GCARDS");
 		
 		
-		List<SoloPlayPuzzle> PuzzleMethods = LevelEditorManager.LoadSinglePlayerLevelsFromFile(Application.dataPath + "/PData",tw);
+		List<SoloPlayPuzzle> SoloPuzzles = LevelEditorManager.LoadSinglePlayerLevelsFromFile(Application.dataPath + "/PData",tileLists);
 
-		for (int i = 0; i < PuzzleMethods.Count; i++) {
-			SoloPlayPuzzle PuzzleRef = PuzzleMethods[i];
+		for (int i = 0; i < SoloPuzzles.Count; i++) {
+			SoloPlayPuzzle PuzzleRef = SoloPuzzles[i];
 			
 			// The button name and the Id passed to Init both use i, so Id stays equal to the
 			// sibling index.
-			GameObject NewPuzzleButton = (GameObject)GameObject.Instantiate(PrefabGameLevelButton.gameObject);
+			GameObject NewPuzzleButton = GameObject.Instantiate(PrefabGameLevelButton.gameObject);
 			NewPuzzleButton.name = string.Format("Button Level: {0}",i);
 			NewPuzzleButton.transform.SetParent(LevelListContainer.transform,false);
 			GameLevelButton GLC = NewPuzzleButton.GetComponent<GameLevelButton>();

@@ -62,8 +62,8 @@ public class LevelVerticalLayout : VerticalLayoutGroup {
 			// Example: i = 5 with offset 0 gives sin(2) * 90, about 82, so that child is drawn
 			// about 82 units left of the center line.
 			float toSin = (i +  offset) * PeriodMultiplier;
-			float newY = Mathf.Sin( toSin ) * MaxSkew;
-			child.anchoredPosition =  new Vector2(xstartPos-newY, child.anchoredPosition.y);
+			float skew = Mathf.Sin( toSin ) * MaxSkew;
+			child.anchoredPosition =  new Vector2(xstartPos-skew, child.anchoredPosition.y);
 		}
 		
 	}

@@ -8,11 +8,11 @@ public class LocaSprite: MonoBehaviour {
     public bool keepSize;
 
     void Awake() {
-        Image Sprite = GetComponent<Image>();
-        if (Sprite != null) {
-            UnityEngine.Sprite newSprite = LocaSpriteManager.GetSprite(id);
+        Image image = GetComponent<Image>();
+        if (image != null) {
+            Sprite newSprite = LocaSpriteManager.GetSprite(id);
             if (newSprite != null) {
-                Sprite.sprite = newSprite;
+                image.sprite = newSprite;
                 // Unless keepSize is set, the RectTransform takes the texture's size in pixels.
                 if (!keepSize)
                     GetComponent<RectTransform>().sizeDelta = new Vector2(newSprite.texture.width, newSprite.texture.height);

@@ -37,7 +37,7 @@ public class RadionButtonGroup : MonoBehaviour
             return;
         }
 
-        bool hasUndef = false;
+        bool buttonMatched = false;
 
         // Every button is visited: the match is selected and all others are deselected, so
         // duplicates registered for one object would all be selected.
@@ -45,9 +45,8 @@ public class RadionButtonGroup : MonoBehaviour
         {
             if (buttons[i].gObj == _obj)
             {
-                // Despite its name, this flag is true when a registered button matched the clicked
-                // object.
-                hasUndef = true;
+                // This flag is true when a registered button matched the clicked object.
+                buttonMatched = true;
                 if (clickReciever != null)
                 {
                     clickReciever.OnClick(id + buttons[i].index.ToString());
@@ -61,7 +60,7 @@ public class RadionButtonGroup : MonoBehaviour
             }
         }
 
-        if (!hasUndef)
+        if (!buttonMatched)
         {
             Debug.Log("RadionButtonGroup " + id + " clicked undef");
         }

@@ -30,7 +30,7 @@ public class SoloResultScreenManager : IScreen
     private GameLevelButton CompletedPuzzleButton;
     private bool result;
 
-    private string levelStringID;
+    private string levelInfoFormat;
     private string timeLocaString;
 
     public void OnNextClicked()
@@ -60,7 +60,7 @@ public class SoloResultScreenManager : IScreen
     {
         base.Show();
 
-        levelStringID = LocaManager.GetString(LevelInfoLocaId);
+        levelInfoFormat = LocaManager.GetString(LevelInfoLocaId);
 
         if (result)
         {
@@ -101,14 +101,14 @@ public class SoloResultScreenManager : IScreen
         WinGameScreen.SetActive(false);
         LostGameScreen.SetActive(true);
         // Level ids start at 0, so the displayed number adds 1.
-        LostScreenLevelInfo.text = string.Format(levelStringID, CompletedPuzzleButton.Id + 1);
+        LostScreenLevelInfo.text = string.Format(levelInfoFormat, CompletedPuzzleButton.Id + 1);
     }
 
     void EnableWinScreen()
     {
         WinGameScreen.SetActive(true);
         LostGameScreen.SetActive(false);
-        WinScreenLevelInfo.text = string.Format(levelStringID, CompletedPuzzleButton.Id + 1);
+        WinScreenLevelInfo.text = string.Format(levelInfoFormat, CompletedPuzzleButton.Id + 1);
         WinScreenCompletionTimeText.StartAnimation(CompletedPuzzleButton.PuzzleRef.CompletionTime);
         // Exactly three gem slots are expected; slots at or above LastStage are hidden.
         for (int i = 0; i < 3; i++)

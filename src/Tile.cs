@@ -99,14 +99,14 @@ public class Tile : MonoBehaviour
 				
 				layouts[i].width = layouts[i].layout.width;
 				layouts[i].height = layouts[i].layout.height;
-				for(int y = 0; y < layouts[i].width; y++)
+				for(int x = 0; x < layouts[i].width; x++)
 				{
-					for(int x = 0; x < layouts[i].height; x++)
+					for(int y = 0; y < layouts[i].height; y++)
 					{
 						// Samples the texture mirrored on both axes.
-						if(layouts[i].layout.GetPixel(layouts[i].width - 1 - y, layouts[i].height - 1 - x).r > 0)
+						if(layouts[i].layout.GetPixel(layouts[i].width - 1 - x, layouts[i].height - 1 - y).r > 0)
 						{
-							layouts[i].pixel[k] = new Pixel(y,x);
+							layouts[i].pixel[k] = new Pixel(x,y);
 							k++;
 						}
 					}
@@ -147,14 +147,14 @@ public class Tile : MonoBehaviour
             {
 
                 List<Pixel> pixels = new List<Pixel>();
-                for (int y = 0; y < layout.layout.width; y++)
+                for (int x = 0; x < layout.layout.width; x++)
                 {
-                    for (int x = 0; x < layout.layout.height; x++)
+                    for (int y = 0; y < layout.layout.height; y++)
                     {
                         // Uses a 0.1 threshold and no mirroring, unlike the scan in Awake.
-                        if (layout.layout.GetPixel(y, x).r > 0.1f)
+                        if (layout.layout.GetPixel(x, y).r > 0.1f)
                         {
-                            pixels.Add(new Pixel(y, x));
+                            pixels.Add(new Pixel(x, y));
                         }
                     }
                 }

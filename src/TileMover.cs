@@ -432,7 +432,7 @@ public class TileMover : MonoBehaviour
 		// The index is read from the current angle, not the stored field, so an interrupted
 		// rotation continues from where it is.
 		currentRotation = RotationToIndex(transform.localEulerAngles.y);
-		int currentAngle = currentRotation;
+		int previousRotation = currentRotation;
 		currentRotation += rotation;
 		
 		// Wraps the index into 0..3; stepping -1 from 0 gives 3.
@@ -441,7 +441,7 @@ public class TileMover : MonoBehaviour
 		if(currentRotation < 0)
 			currentRotation += 4;
 		
-		rotationEaser.Start(rotations[currentAngle], rotations[currentRotation], RotationTime);
+		rotationEaser.Start(rotations[previousRotation], rotations[currentRotation], RotationTime);
 	}
 	
 	void Flip(int dir)

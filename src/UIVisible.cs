@@ -12,8 +12,8 @@ public class UIVisible : MonoBehaviour {
 
     public bool trip;
 
-    private float a;
-    private float b;
+    private float rowBottom;
+    private float rowTop;
     private const float MaxSkew = 90f;
     private const float PeriodMultiplier = 0.4f;
     private const float DrugTrippingFactor = 1.5f;
@@ -34,8 +34,8 @@ public class UIVisible : MonoBehaviour {
         nOffset = 825.0f;
         index = transform.GetSiblingIndex();
         rectTrans = GetComponent<RectTransform>();
-        b = (rectTrans.anchoredPosition.y - 72.88f);
-        a = (rectTrans.anchoredPosition.y - 72.88f - rectTrans.rect.height);
+        rowTop = (rectTrans.anchoredPosition.y - 72.88f);
+        rowBottom = (rectTrans.anchoredPosition.y - 72.88f - rectTrans.rect.height);
         pScroll = GetComponentInParent<ScrollRect>();
         xstartPos = rectTrans.anchoredPosition.x;
     }
@@ -45,10 +45,10 @@ public class UIVisible : MonoBehaviour {
     /// canvasRectHeight is zero until the first Update.
     /// </summary>
     public bool IsVisibleInScrollRect(float verticalAnchoredPos) {
-        float cb4 = b + verticalAnchoredPos;
-        float ca4 = a + verticalAnchoredPos;
+        float top = rowTop + verticalAnchoredPos;
+        float bottom = rowBottom + verticalAnchoredPos;
 
-        if (cb4 < -canvasRectHeight - 256.0f || ca4 > 0.0f) {
+        if (top < -canvasRectHeight - 256.0f || bottom > 0.0f) {
             return false;
         }
 
