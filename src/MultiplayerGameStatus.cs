@@ -241,7 +241,7 @@ public class MultiplayerGameStatus : MonoBehaviour {
 		Game.PlaySound(SoundType.button);
 	}
 	
-	public void DoReword(MultiplayerGame MultiplayerGame, float Time) {
+	public void DoReward(MultiplayerGame MultiplayerGame, float Time) {
 		StartCoroutine(_DoReward(MultiplayerGame, Time));
 	}
 

@@ -110,7 +110,7 @@ public class PacketDispatcher : Singleton<PacketDispatcher>
 
         Singleton<UserController>.Instance.TotalGemCount = res.totalGemCount;
         Singleton<UserController>.Instance.Rank = res.rank;
-        MultiplayerGameStatus.DoReword(MultiplayerGame, res.time);
+        MultiplayerGameStatus.DoReward(MultiplayerGame, res.time);
     }
 
     /// <summary>
